@@ -1,0 +1,33 @@
+using UnityEngine;
+using System.Collections;
+
+[RequireComponent(typeof(ParticleSystem))]
+public class CFX_AutoDestructShuriken : MonoBehaviour
+{
+	public bool OnlyDeactivate;	
+	
+	void OnEnable()
+	{
+		StartCoroutine("CheckIfAlive");			
+	}
+	
+	IEnumerator CheckIfAlive ()
+	{
+		while(true) {
+			// Polled every half second, so removal lags the last particle by up to 0.5 s.
+			yield return new WaitForSeconds(0.5f);
+			if(!GetComponent<ParticleSystem>().IsAlive(true))
+			{
+				if(OnlyDeactivate)
+				{								
+					gameObject.SetActive(false);			
+			  	}
+			  	else
+				  	Destroy(gameObject);
+							
+            	break;					
+			}
+		}		
+	}
+	
+}

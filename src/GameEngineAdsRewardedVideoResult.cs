@@ -1,0 +1,7 @@
+public enum GameEngineAdsRewardedVideoResult
+{
+	Aborted,
+	Error,
+	NoVideo,
+	Finished
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class GameEngineBannerAffectedArea : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    public void OnDestroy()
+    {
+    }
+
+ 
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameEngineChatFriend {
+    public string userID;
+    public int onlineStatus = 0;
+}

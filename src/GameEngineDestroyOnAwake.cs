@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameEngineDestroyOnAwake : MonoBehaviour {
+
+    public void Awake() {
+        Destroy(this.gameObject);
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Empty result type for the add-ID call; it carries no fields.
+/// </summary>
+public class GameEnginePlayerAccountAddZendatorIDResult
+{
+
+} // class GameEnginePlayerAccountAddZendatorIDResult

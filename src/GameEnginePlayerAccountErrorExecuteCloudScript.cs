@@ -1,0 +1,7 @@
+/// <summary>
+/// Error type for cloud script calls; adds no fields.
+/// </summary>
+public class GameEnginePlayerAccountErrorExecuteCloudScript : GameEnginePlayerAccountError
+{
+
+} // class GameEnginePlayerAccountErrorExecuteCloudScript

@@ -1,0 +1,7 @@
+/// <summary>
+/// Empty result type for cloud script calls.
+/// </summary>
+public class GameEnginePlayerAccountExecuteCloudScriptResult
+{
+
+} // class GameEnginePlayerAccountExecuteCloudScriptResult

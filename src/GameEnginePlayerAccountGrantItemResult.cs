@@ -1,0 +1,7 @@
+/// <summary>
+/// Empty result type for granting an item.
+/// </summary>
+public class GameEnginePlayerAccountGrantItemResult
+{
+
+}

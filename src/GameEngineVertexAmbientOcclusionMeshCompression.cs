@@ -1,0 +1,7 @@
+public enum GameEngineVertexAmbientOcclusionMeshCompression
+{
+    Off,
+    Low,
+    Medium,
+    High
+}

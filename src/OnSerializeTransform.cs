@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum OnSerializeTransform
+{
+    OnlyPosition,
+    OnlyRotation,
+    OnlyScale,
+    PositionAndRotation,
+    All,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Server-set timing for the offer button.
+/// </summary>
+public class PlayerAccountTitleDataOffers {
+	public int OfferButtonSwitchDelay;
+}
