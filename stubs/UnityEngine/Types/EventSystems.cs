@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems (UIBehaviour, EventSystem selection, event data, handlers, ExecuteEvents).
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected UIBehaviour() { }
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		protected virtual void OnRectTransformDimensionsChange() { }
+		public virtual bool IsActive() => isActiveAndEnabled;
+		public bool IsDestroyed() => this == null;
+	}
+
+	// The selection: current is the last enabled EventSystem. Each frame the selected object gets OnUpdateSelected.
+	public class EventSystem : UIBehaviour
+	{
+		static readonly List<EventSystem> systems = new List<EventSystem>();
+		static EventSystem forced;
+		GameObject selected;
+
+		public static EventSystem current
+		{
+			get
+			{
+				if (forced != null && forced.isActiveAndEnabled) return forced;
+				for (int i = systems.Count - 1; i >= 0; i--) if (systems[i] != null) return systems[i];
+				return null;
+			}
+			set { forced = value; }
+		}
+		public bool sendNavigationEvents = true;
+		public GameObject firstSelectedGameObject;
+		public bool alreadySelecting { get; private set; }
+		public GameObject currentSelectedGameObject => selected;
+
+		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+		{
+			if (alreadySelecting) { Debug.LogError("Attempting to select " + selected + "while already selecting an object."); return; }
+			alreadySelecting = true;
+			if (selected != this.selected)
+			{
+				if (this.selected != null) ExecuteEvents.Execute(this.selected, pointer, ExecuteEvents.deselectHandler);
+				this.selected = selected;
+				if (selected != null) ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
+			}
+			alreadySelecting = false;
+		}
+
+		protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
+		protected override void OnDisable() { systems.Remove(this); }
+		protected override void Start() { if (firstSelectedGameObject != null && selected == null) SetSelectedGameObject(firstSelectedGameObject); }
+		protected virtual void Update()
+		{
+			if (current != this || selected == null) return;
+			if (!selected) { selected = null; return; }
+			ExecuteEvents.Execute(selected, new BaseEventData(this), ExecuteEvents.updateSelectedHandler);
+		}
+	}
+
+	public class BaseEventData
+	{
+		readonly EventSystem system;
+		public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
+		public bool used { get; private set; }
+		public void Use() { used = true; }
+		public void Reset() { used = false; }
+		public GameObject selectedObject
+		{
+			get { return system != null ? system.currentSelectedGameObject : null; }
+			set { if (system != null) system.SetSelectedGameObject(value, this); }
+		}
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+	}
+
+	public enum MoveDirection { Left, Up, Right, Down, None }
+
+	public class AxisEventData : BaseEventData
+	{
+		public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public Vector2 moveVector { get; set; }
+		public MoveDirection moveDir { get; set; }
+	}
+
+	public interface IEventSystemHandler { }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+	public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+		public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
+		public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag((PointerEventData)d);
+		public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag((PointerEventData)d);
+		public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag((PointerEventData)d);
+		public static EventFunction<ISelectHandler> selectHandler => (h, d) => h.OnSelect(d);
+		public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
+		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler => (h, d) => h.OnUpdateSelected(d);
+		public static EventFunction<IMoveHandler> moveHandler => (h, d) => h.OnMove((AxisEventData)d);
+		public static EventFunction<ISubmitHandler> submitHandler => (h, d) => h.OnSubmit(d);
+
+		// Calls the handler on every enabled component of the target that implements T; true if any did.
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			bool any = false;
+			foreach (var c in target.GetComponents<Component>())
+			{
+				if (!(c is T h) || c == null) continue;
+				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
+				try { functor(h, eventData); any = true; }
+				catch (System.Exception ex) { Debug.LogException(ex); }
+			}
+			return any;
+		}
+	}
+}

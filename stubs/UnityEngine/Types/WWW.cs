@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine: WWW (a file:// URL on this machine is read; any other URL fails "not available": there is no network).
+using System;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		readonly byte[] data;
+		Texture2D tex;
+
+		public WWW(string url)
+		{
+			this.url = url;
+			Uri uri;
+			if (url != null && Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
+			{
+				try { data = File.ReadAllBytes(uri.LocalPath); }
+				catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException) { error = "Couldn't open file " + uri.LocalPath; }
+			}
+			else error = "Cannot connect to destination host: not available (no network)";
+		}
+
+		public string url { get; }
+		public string error { get; }
+		public bool isDone => true;
+		public float progress => 1f;
+		public override bool keepWaiting => false;
+		public byte[] bytes => data ?? new byte[0];
+		public string text => data != null ? Encoding.UTF8.GetString(data) : "";
+		public Texture2D texture
+		{
+			get
+			{
+				if (tex == null && data != null) { tex = new Texture2D(2, 2); tex.LoadImage(data); }
+				return tex;
+			}
+		}
+		public void Dispose() { }
+	}
+}
