@@ -152,9 +152,9 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
     /// By default the click waits one frame and plays on the UI source; the immediate path plays at
     /// the listener instead.
     /// </summary>
-    public void Click(bool forceImmediately = false)
+    public void Click(bool isExiting = false)
     {
-        if (forceImmediately)
+        if (isExiting)
         {
             PlayOneShot(clickSound, false);
         }

@@ -192,7 +192,7 @@ public class GameEngineMenuManager : MonoBehaviour {
 	}
 	
 	
-	public void ShowMenu(GameEngineMenu menu, System.Action onMenuOpen = null, System.Action onMenuOpened = null, System.Action onMenuClose = null, System.Action onMenuClosed = null) {
+	public void ShowMenu(GameEngineMenu menu = null, System.Action onMenuOpen = null, System.Action onMenuOpened = null, System.Action onMenuClose = null, System.Action onMenuClosed = null) {
 
 		ShowMenu(menu, true, -1, onMenuOpen, onMenuOpened, onMenuClose, onMenuClosed);
 	}

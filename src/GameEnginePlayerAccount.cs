@@ -1207,14 +1207,14 @@ public abstract class GameEnginePlayerAccount<T>: GameEngineSingleton<T> where T
         purchaseItemFailed = _error;
     }
 
-    public virtual void PerformPurchaseCallbackFailed(GameEnginePlayerAccountErrorPurchase error)
+    public virtual void PerformPurchaseCallbackFailed(GameEnginePlayerAccountError error)
     {
         Action<GameEnginePlayerAccountErrorPurchase> failed = purchaseItemFailed;
         purchaseItemSuccess = null;
         purchaseItemFailed = null;
         if (failed != null)
         {
-            failed(error);
+            failed((GameEnginePlayerAccountErrorPurchase)error);
         }
     }
 

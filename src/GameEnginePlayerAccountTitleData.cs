@@ -22,7 +22,7 @@ public class GameEnginePlayerAccountTitleData
 
 	public virtual void OnTitleDataReceived()
 	{
-		GameEngineSingleton<PlayerAccount>.Instance.loginSessionDurationInSeconds = (float)this.Network.ReLoginTimeout;
+		GameEngineSingleton<PlayerAccount>.Instance.loginSessionDurationInSeconds = (int)this.Network.ReLoginTimeout;
 		GameEngineSingleton<NetworkManager>.Instance.connectRegionCode = this.Network.PhotonCloudRegionCode;
 		// Picks the protocol entry for this app, falling back to UDP when none matches.
 		GameEngineSingleton<NetworkManager>.Instance.connectProtocol = GameEnginePlayerAccountAppSpecificData<ExitGames.Client.Photon.ConnectionProtocol>.GetValue(this.Network.PhotonProtocol, ConnectionProtocol.Udp);

@@ -21,7 +21,7 @@ public class GameEngineShopPanel : MonoBehaviour {
 	[HideInInspector]
 	public Menu menu;
 	[HideInInspector]
-	public MenuManager menuManager;
+	public GameEngineMenuManager menuManager;
 	
 
 	public bool isGridLayout;

@@ -105,7 +105,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage> {
 
 		// load the stored data
 		plist = new GameEnginePropertyList();
-		plist.LoadFromFile(GetAbsoluteExistingStoragePath(storageFileName), "STORAGE_ENCRYPTION_KEY_PLACEHOLDER");
+		plist.LoadFromFile(GetAbsoluteExistingStoragePath(storageFileName), "STORAGE_ENCRYPTION_KEY_PLACEHOLD");
 
 		// this will be blank if this is this first install of the game
 		if (plist.getString("LastPlayedVersion", string.Empty) == string.Empty) {
@@ -201,7 +201,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage> {
 	}
 
 	public void Save() {
-		plist.SaveToFile(GetAbsoluteStoragePath(storageFileName), "STORAGE_ENCRYPTION_KEY_PLACEHOLDER");
+		plist.SaveToFile(GetAbsoluteStoragePath(storageFileName), "STORAGE_ENCRYPTION_KEY_PLACEHOLD");
 	}
 
 	/* Note, currently using Create instead of CreateNew, and doing a file delete and file move. If we ever where to completely remove this because

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 using PlayFab;
 
-using GameEngine;
+//using GameEngine;
 
 public class MenuFriends : Menu {
 
@@ -118,7 +118,7 @@ public class MenuFriends : Menu {
 					buttonAdd.GetComponent<GameEngineFocusable>().SetNavigationUp(buttonBack);
 				}
 				
-				scrollView.Scroll();
+				scrollView.Scroll(0);
 				if (numFriends == 0) {
 					textNoFriends.text = "";
 				} else {

@@ -1,4 +1,4 @@
-using GameEngine;
+//using GameEngine;
 using System;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

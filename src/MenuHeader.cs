@@ -173,6 +173,17 @@ public class MenuHeader : MonoBehaviour
         }
     }
 
+    // Rewards of the adverts opened by CashBtn/CoinsBtn, given when the advert has been watched.
+    public void MyAddCash()
+    {
+        GameEngineSingleton<PlayerAccount>.Instance.OfflineCoinUsage("CA", -1000);
+    }
+
+    public void MyAddCoins()
+    {
+        GameEngineSingleton<PlayerAccount>.Instance.OfflineCoinUsage("CN", -25);
+    }
+
     public void UpdateXP()
     {
         int num = GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp;

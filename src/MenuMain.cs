@@ -54,12 +54,12 @@ public class MenuMain : Menu
             buttonAutoPlay.gameObject.SetActive(false);
         }
 
-        GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus((int)ExitGames.Chat.ChatUserStatus.Online, "Online");
+        GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus((int)ExitGames.Client.Photon.Chat.ChatUserStatus.Online, "Online");
     }
 
     public override void OnMenuOpening()
     {
-        this.background.ShowInlay();
+        this.background.ShowInlay(true);
 
         GameEngineSingleton<NetworkManager>.Instance.SetBackgroundTimeOut(60f);
 

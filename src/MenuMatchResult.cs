@@ -189,7 +189,7 @@ public class MenuMatchResult : Menu
 		// expired. It then shows and credits twice the counted coins.
 		if (itemCoinDoubler.ExpiresInSeconds() > 0 && GameEngineSingleton<GameProfile>.Instance.multiplayerResult.win)
 		{
-			if (GameEngineSingleton<GameProfile>.Instance.selectedEventReason == EventReason.Normal || GameEngineSingleton<GameProfile>.Instance.selectedEventReason == EventReason.Simulate)
+			if (GameEngineSingleton<GameProfile>.Instance.selectedEventReason == EventReason.Random || GameEngineSingleton<GameProfile>.Instance.selectedEventReason == EventReason.Simulate)
 			{				
 				coinDoubler = true;
 			}

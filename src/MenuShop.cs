@@ -308,7 +308,7 @@ public class MenuShop : Menu
 
 		showPanelItems.RebuildNavigation ();
 
-		showPanelItems.scrollView.SetNavigationDown(buttonBack.transform);
+		showPanelItems.scrollView.SetNavigationDown(buttonBack.transform, 0);
 		if (showPanelItems.categories.Count > 0)
 		{
 			// Up-navigation targets Back from at most the first four items in the first category
@@ -327,7 +327,7 @@ public class MenuShop : Menu
 
 		shopPanelCurrency.RebuildNavigation ();
 
-		shopPanelCurrency.scrollView.SetNavigationDown(buttonBack.transform);
+		shopPanelCurrency.scrollView.SetNavigationDown(buttonBack.transform, 0);
 		shopPanelCurrency.scrollView.SetNavigationUp(0, buttonBack);
 	}
 

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using GameEngineEnums;
 using GameEngineExtensions;
 using ExitGames.Client.Photon;
-using Photon;
+//using Photon;
 using PhotonHashtable = ExitGames.Client.Photon.Hashtable;
 
 //================================================================================================================================

@@ -33,7 +33,7 @@ namespace UnityEngine
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly engine = typeof(Object).Assembly;
-		static bool EngineContent(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == engine;
+		static bool EngineContent(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == engine && ((t.Namespace ?? "").StartsWith("UnityEngine") || (t.Namespace ?? "").StartsWith("TMPro"));
 		static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type> { { typeof(Collider), typeof(BoxCollider) } };
 
 		// Blank placeholders for the empty engine-content fields of the game's components in the tree (see the brief in README).

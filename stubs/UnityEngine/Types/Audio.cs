@@ -7,11 +7,8 @@ namespace UnityEngine
 	{
 		AudioClip() { }
 		public float length { get; private set; }
-		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
-		public int frequency { get; private set; } = 44100;
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 	}
 
 	// isPlaying: from Play until Stop, or for a clip that does not loop, until its length has passed (game time).
@@ -25,7 +22,6 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float spatialBlend { get; set; }
 		float Elapsed => (paused ? pausedAt : Time.time) - startedAt;
 		public bool isPlaying
@@ -46,7 +42,6 @@ namespace UnityEngine
 		public void PlayDelayed(float delay) { if (clip == null) return; playing = true; paused = false; startedAt = Time.time + delay; }
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.time; } }
-		public void UnPause() { if (paused) { startedAt += Time.time - pausedAt; paused = false; } }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }

@@ -13,10 +13,9 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
 		public virtual bool IsActive() => isActiveAndEnabled;
-		public bool IsDestroyed() => this == null;
 	}
 
-	// The selection: current is the last enabled EventSystem. Each frame the selected object gets OnUpdateSelected.
+	// The selection: current is the last enabled EventSystem; selecting sends OnDeselect/OnSelect.
 	public class EventSystem : UIBehaviour
 	{
 		static readonly List<EventSystem> systems = new List<EventSystem>();
@@ -34,7 +33,6 @@ namespace UnityEngine.EventSystems
 			set { forced = value; }
 		}
 		public bool sendNavigationEvents = true;
-		public GameObject firstSelectedGameObject;
 		public bool alreadySelecting { get; private set; }
 		public GameObject currentSelectedGameObject => selected;
 
@@ -54,13 +52,6 @@ namespace UnityEngine.EventSystems
 
 		protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
 		protected override void OnDisable() { systems.Remove(this); }
-		protected override void Start() { if (firstSelectedGameObject != null && selected == null) SetSelectedGameObject(firstSelectedGameObject); }
-		protected virtual void Update()
-		{
-			if (current != this || selected == null) return;
-			if (!selected) { selected = null; return; }
-			ExecuteEvents.Execute(selected, new BaseEventData(this), ExecuteEvents.updateSelectedHandler);
-		}
 	}
 
 	public class BaseEventData
@@ -115,7 +106,6 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag((PointerEventData)d);
 		public static EventFunction<ISelectHandler> selectHandler => (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
-		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler => (h, d) => h.OnUpdateSelected(d);
 		public static EventFunction<IMoveHandler> moveHandler => (h, d) => h.OnMove((AxisEventData)d);
 		public static EventFunction<ISubmitHandler> submitHandler => (h, d) => h.OnSubmit(d);
 

@@ -8,9 +8,6 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { name = other.name; alignment = other.alignment; fontSize = other.fontSize; normal.textColor = other.normal.textColor; }
-		public string name { get; set; } = "";
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
@@ -18,9 +15,7 @@ namespace UnityEngine
 
 	public sealed class GUISkin : ScriptableObject
 	{
-		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
-		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
+		public GUIStyle box { get; set; } = new GUIStyle();
 		public GUIStyle[] customStyles { get; set; } = { new GUIStyle() };
 	}
 

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 	public abstract class LayoutGroup : UIBehaviour, ILayoutController
 	{
 		public RectOffset padding { get; set; } = new RectOffset();
-		public TextAnchor childAlignment { get; set; }
 		public virtual void SetLayoutHorizontal() { }
 		public virtual void SetLayoutVertical() { }
 	}
@@ -35,8 +34,6 @@ namespace UnityEngine.UI
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing { get; set; }
-		public bool childForceExpandWidth { get; set; } = true;
-		public bool childForceExpandHeight { get; set; } = true;
 	}
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected HorizontalLayoutGroup() { } }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected VerticalLayoutGroup() { } }
@@ -57,13 +54,10 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour
 	{
 		protected LayoutElement() { }
-		public bool ignoreLayout { get; set; }
 		public float minWidth { get; set; } = -1f;
 		public float minHeight { get; set; } = -1f;
 		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
 	}
 
 	public static class LayoutRebuilder

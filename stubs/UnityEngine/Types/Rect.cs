@@ -24,10 +24,10 @@ namespace UnityEngine
 		public float yMin { get { return my; } set { float old = yMax; my = value; mh = old - my; } }
 		public float xMax { get { return mw + mx; } set { mw = value - mx; } }
 		public float yMax { get { return mh + my; } set { mh = value - my; } }
-		[Obsolete] public float left => mx;
-		[Obsolete] public float right => mx + mw;
-		[Obsolete] public float top => my;
-		[Obsolete] public float bottom => my + mh;
+		[Obsolete("use xMin")] public float left => mx;
+		[Obsolete("use xMax")] public float right => mx + mw;
+		[Obsolete("use yMin")] public float top => my;
+		[Obsolete("use yMax")] public float bottom => my + mh;
 
 		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 		public bool Contains(Vector3 p) => Contains((Vector2)p);

@@ -35,22 +35,15 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
-	public class TrailRenderer : Renderer { public float time { get; set; } = 5f; public void Clear() { } }
+	public class TrailRenderer : Renderer { }
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
-	public sealed class MeshFilter : Component
-	{
-		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-	}
 
 	public sealed class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(channel == 0 ? uv : channel == 1 ? uv2 : new Vector2[0]); }
@@ -96,9 +89,7 @@ namespace UnityEngine
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float aspect => (float)Screen.width / Screen.height;
 		public DepthTextureMode depthTextureMode { get; set; }
@@ -108,21 +99,16 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public LightShadows shadows { get; set; }
-		public float intensity { get; set; } = 1f;
-		public Color color { get; set; } = Color.white;
 	}
-	public sealed class LensFlare : Behaviour { public float brightness { get; set; } = 1f; }
+	public sealed class LensFlare : Behaviour { }
 
 	// No particles are simulated: the system is alive while it plays.
 	public sealed class ParticleSystem : Component
 	{
 		bool playing, paused;
 		public bool isPlaying => playing && !paused;
-		public bool isPaused => paused;
-		public bool isStopped => !playing;
 		public bool enableEmission { get; set; } = true;
 		public float startSize { get; set; } = 1f;
-		public int particleCount => 0;
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = true; p.paused = false; } }
@@ -130,8 +116,6 @@ namespace UnityEngine
 		public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
 		public void Pause() => Pause(true);
 		public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
 		public bool IsAlive() => IsAlive(true);
 		public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.playing);
 		public void Emit(int count) { }

@@ -144,6 +144,18 @@ namespace UnityEngine.UI
 		public Vector2 normalizedPosition { get; set; } = new Vector2(0f, 1f);
 		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
 		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
-		public void StopMovement() { velocity = Vector2.zero; }
+
+		// A scroll view always has its Viewport and Content children in a scene: a blank one gets them here.
+		protected override void Awake()
+		{
+			if (viewport == null && content == null) viewport = NewChild("Viewport", transform);
+			if (content == null) content = NewChild("Content", viewport != null ? (Transform)viewport : transform);
+		}
+		static RectTransform NewChild(string name, Transform parent)
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return (RectTransform)go.transform;
+		}
 	}
 }

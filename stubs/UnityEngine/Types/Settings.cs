@@ -58,7 +58,6 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel => "Headless";
-		public static string deviceName => "Headless";
 		public static string operatingSystem => Environment.OSVersion.ToString();
 	}
 

@@ -7,14 +7,12 @@ using System.Text;
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
 
 	public class Texture : Object
 	{
 		protected int w, h;
 		public virtual int width { get { return w; } set { w = value; } }
 		public virtual int height { get { return h; } set { h = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public sealed class Texture2D : Texture
@@ -127,15 +125,11 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		Sprite() : this(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f) { }
-		Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { this.texture = texture; this.rect = rect; npivot = pivot; this.pixelsPerUnit = pixelsPerUnit; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture, rect, pivot, 100f);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite(texture, rect, pivot, pixelsPerUnit);
+		Sprite() : this(new Texture2D(4, 4), new Rect(0, 0, 4, 4)) { }
+		Sprite(Texture2D texture, Rect rect) { this.texture = texture; this.rect = rect; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture, rect);
 		public Texture2D texture { get; }
 		public Rect rect { get; }
 		public Rect textureRect => rect;
-		readonly Vector2 npivot;
-		public Vector2 pivot => new Vector2(rect.width * npivot.x, rect.height * npivot.y);
-		public float pixelsPerUnit { get; }
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public sealed class Canvas : Behaviour
 	{
 		public float scaleFactor { get; set; } = 1f;
-		public int sortingOrder { get; set; }
 		public static void ForceUpdateCanvases() { }
 	}
 

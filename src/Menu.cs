@@ -1,0 +1,275 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ExitGames.Client.Photon;
+
+/// <summary>
+/// A game menu: opens and closes its header with it, shows a spinner while a server call runs,
+/// and while open and notificationsEnabled shows what the account reports (a notification popup,
+/// an incoming challenge). Every network and chat callback is a no-op here; menus that call
+/// NetworkManager.AddListener override the ones they need.
+/// </summary>
+public class Menu : GameEngineMenu, INetworkManagerListener
+{
+	public MenuHeader menuHeader;
+	public PanelSpinner panelSpinner;
+
+	[HideInInspector] public bool notificationsEnabled = false;
+	[HideInInspector] public bool spinnerActive = false;
+	[HideInInspector] public float timeSinceOpenMenu = 0f;
+
+	private string spinnerDefaultText;
+	private float timeSinceNotificationCheck = 0f;
+
+	public override void Awake()
+	{
+		base.Awake();
+
+		if (panelSpinner != null)
+		{
+			if (panelSpinner.labelText != null) { spinnerDefaultText = panelSpinner.labelText.text; }
+			panelSpinner.gameObject.SetActive(false);
+		}
+
+		GameEnginePlayerAccount<PlayerAccount>.onNotificationReceived += OnNotificationReceived;
+	}
+
+	public virtual void OnDestroy()
+	{
+		GameEnginePlayerAccount<PlayerAccount>.onNotificationReceived -= OnNotificationReceived;
+	}
+
+	public override void Update()
+	{
+		base.Update();
+
+		if (IsOpen)
+		{
+			timeSinceOpenMenu += Time.unscaledDeltaTime;
+
+			// Notifications that arrived while none could be shown are picked up here, once a
+			// second.
+			timeSinceNotificationCheck += Time.unscaledDeltaTime;
+			if (notificationsEnabled && timeSinceNotificationCheck >= 1f)
+			{
+				timeSinceNotificationCheck = 0f;
+				ShowPendingNotification();
+			}
+		}
+
+		Autoplay autoplay = GameEngineSingleton<Autoplay>.Instance;
+		if (autoplay.isAutoplayActive && autoplay.IsMenuInteractable(this) && menuManager != null && menuManager.CurrentMenu == this)
+		{
+			UpdateAutoplay();
+		}
+	}
+
+	public override void OnMenuOpen()
+	{
+		base.OnMenuOpen();
+
+		timeSinceOpenMenu = 0f;
+		timeSinceNotificationCheck = 0f;
+
+		if (menuHeader != null) { menuHeader.OnMenuOpen(); }
+	}
+
+	public override void OnMenuClose()
+	{
+		base.OnMenuClose();
+
+		if (menuHeader != null) { menuHeader.OnMenuClose(); }
+	}
+
+	public virtual void StartRevenge()
+	{
+	}
+
+
+	// =================================================================================
+	// = Spinner ===========================================================
+	// =================================================================================
+
+	public void ShowSpinner(string text = null, float timeout = -1)
+	{
+		spinnerActive = true;
+
+		if (panelSpinner != null)
+		{
+			panelSpinner.gameObject.SetActive(true);
+			if (panelSpinner.labelText != null) { panelSpinner.labelText.text = text != null ? text : spinnerDefaultText; }
+		}
+
+		CancelInvoke("HideSpinner");
+		if (timeout > 0) { Invoke("HideSpinner", timeout); }
+	}
+
+	public void ShowPurchasingSpinner()
+	{
+		ShowSpinner("正在购买...");
+	}
+
+	public void HideSpinner()
+	{
+		spinnerActive = false;
+		CancelInvoke("HideSpinner");
+
+		if (panelSpinner != null) { panelSpinner.gameObject.SetActive(false); }
+	}
+
+	public override bool IsSpinnerActive()
+	{
+		return spinnerActive;
+	}
+
+
+	// =================================================================================
+	// = Notifications ===========================================================
+	// =================================================================================
+
+	// Only the current, open, idle menu shows notifications, and only one at a time.
+	public virtual bool NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType notificationType)
+	{
+		return notificationsEnabled && IsOpen && !IsClosing && !spinnerActive &&
+			menuManager != null && menuManager.CurrentMenu == this && !NotificationIsShown();
+	}
+
+	// The menu is one that this base shows for the account (the notification popup or the
+	// challenge request).
+	public bool NotificationIsMenu(GameEngineMenu menu)
+	{
+		return menu != null && menuManager != null && (menu == menuManager.menuNotificationPopup || menu == menuManager.menuChallengeRequest);
+	}
+
+	void OnNotificationReceived(GameEnginePlayerAccountNotification notification)
+	{
+		if (notification != null && menuManager != null && menuManager.menuNotificationPopup != null && NotificationCanShow(notification.Type))
+		{
+			ShowNotification(notification);
+		}
+	}
+
+	void ShowPendingNotification()
+	{
+		if (menuManager == null || menuManager.menuNotificationPopup == null)
+		{
+			return;
+		}
+
+		foreach (GameEnginePlayerAccountNotification.NotificationType type in System.Enum.GetValues(typeof(GameEnginePlayerAccountNotification.NotificationType)))
+		{
+			if (NotificationCanShow(type))
+			{
+				GameEnginePlayerAccountNotification notification = GameEngineSingleton<PlayerAccount>.Instance.GetNotificationForTypes(type);
+				if (notification != null)
+				{
+					ShowNotification(notification);
+					return;
+				}
+			}
+		}
+	}
+
+	void ShowNotification(GameEnginePlayerAccountNotification notification)
+	{
+		menuManager.PushMenu(menuManager.menuNotificationPopup);
+		menuManager.menuNotificationPopup.ShowNotification(notification);
+	}
+
+
+	// =================================================================================
+	// = Network listener ===========================================================
+	// =================================================================================
+
+	public virtual void OnNetworkConnected()
+	{
+	}
+
+	public virtual void OnNetworkConnectedMaster()
+	{
+	}
+
+	public virtual void OnNetworkDisconnected()
+	{
+	}
+
+	public virtual void OnNetworkConnectFailed(DisconnectCause cause)
+	{
+	}
+
+	public virtual void OnNetworkLobbyJoined(string name)
+	{
+	}
+
+	public virtual void OnNetworkLobbyStatisticsUpdated()
+	{
+	}
+
+	public virtual void OnNetworkRoomJoinRandomFailed(int errorCode)
+	{
+	}
+
+	public virtual void OnNetworkRoomJoinFailed(int errorCode)
+	{
+	}
+
+	public virtual void OnNetworkRoomJoined()
+	{
+	}
+
+	public virtual void OnNetworkPlayerJoined(NetworkPlayer player)
+	{
+	}
+
+	public virtual void OnNetworkPlayerDisconnected(NetworkPlayer player)
+	{
+	}
+
+	public virtual void OnChatGetMessages(string channelName, string[] senders, object[] messages)
+	{
+	}
+
+	public virtual void OnChatPrivateMessage(GameEngineChatMessage chatMessage)
+	{
+	}
+
+	public virtual void OnChatConnected()
+	{
+	}
+
+	public virtual void OnChatOnlineStatusChanged(GameEngineChatFriend friend)
+	{
+	}
+
+	// An incoming challenge is shown like a notification: on the current menu, when it allows it.
+	public virtual void OnChallengeRequestReceived(GameEngineChallengeRequest challengeRequest_)
+	{
+		if (menuManager == null || menuManager.menuChallengeRequest == null)
+		{
+			return;
+		}
+
+		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Challenge))
+		{
+			if (menuManager.menuChallengeRequest.SetChallengeRequest(challengeRequest_))
+			{
+				menuManager.PushMenu(menuManager.menuChallengeRequest);
+			}
+		}
+	}
+
+	public virtual void OnChallengeRequestAborted(GameEngineChallengeRequest challengeRequest_)
+	{
+	}
+
+	public virtual void OnChallengeRequestRejected(GameEngineChallengeRequest challengeRequest_, string reason)
+	{
+	}
+
+	public virtual void OnMatchPropertiesReceived()
+	{
+	}
+
+	public virtual void OnNetworkRPC(string message, object param)
+	{
+	}
+}
