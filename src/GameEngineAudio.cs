@@ -77,10 +77,7 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
     {
         if (audioFade)
         {
-            // The step is proportional to the full change times fadeTime, so a larger fadeTime
-            // fades faster. For example, going from 0 to 1 with fadeTime 2 rises by 2 per second
-            // and takes about 0.5 s.
-            float volume = audioSourceBackground.volume + audioFadeDiff * Time.deltaTime * audioFadeTime;
+            float volume = audioSourceBackground.volume + audioFadeDiff * Time.deltaTime / audioFadeTime;
             if (audioFadeUp && volume > audioFadeTarget)
             {
                 volume = audioFadeTarget;

@@ -199,7 +199,7 @@ public class GameEngineFocusable : MonoBehaviour, ISelectHandler, IDeselectHandl
     }
     public void OnDisable()
     {
-        isSelected = true;
+        isSelected = false;
         UpdateSelectedState();
     }
     
@@ -443,9 +443,9 @@ public class GameEngineFocusable : MonoBehaviour, ISelectHandler, IDeselectHandl
             {
                 return true;
             }
-            return true;
+            return false;
         }
-        return true;
+        return false;
     }
 
     /// <summary>

@@ -31,8 +31,7 @@ public class GameEngineInterstitialCanvas : MonoBehaviour
 
         if (GameEngineMenuManager.menuManager != null && GameEngineMenuManager.menuManager.CurrentMenu != null && GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>() != null)
         {
-            // Interactable is always restored to true, not to the captured wasInteractable value.
-            GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>().interactable = true;
+            GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>().interactable = wasInteractable;
         }
         AudioListener.volume = 1.0f;
         // Hide is reported before did-show, then the canvas destroys itself.

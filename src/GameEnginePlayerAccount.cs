@@ -1080,7 +1080,7 @@ public abstract class GameEnginePlayerAccount<T>: GameEngineSingleton<T> where T
         }
         profile.userVirtualCurrency.Add(currencyID,GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("OfflineAccount_Currency_" + currencyID,0));
 
-        return 0;
+        return profile.userVirtualCurrency[currencyID];
     }
 
     // Is item fundable

@@ -102,14 +102,12 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 
     public float verticalNormalizedPosition {
 		get {
-			// The getter always returns 0, so the ScrollRect assignment below always writes 0;
-			// only the value passed in shapes lerpTarget.
 			return 0;
 		}
         set {
                 Canvas.ForceUpdateCanvases();
                 if (contentRectTransform==null) return;
-                scrollRect.verticalNormalizedPosition = verticalNormalizedPosition;
+                scrollRect.verticalNormalizedPosition = value;
 
                 lerp = true;
                 lerpTarget = contentRectTransform.anchoredPosition;

@@ -283,7 +283,7 @@ public class HUD : MonoBehaviour {
         int sec = (int)game.time % 60;
         if (min != this.lastMin || sec != this.lastSec) {
             Text label = playerInfoLocal.labelTime;
-            label.text = "时间" + String.Format("{0}:{1:00}", min, sec);
+            label.text = "时间：" + String.Format("{0}:{1:00}", min, sec);
             this.lastMin = min;
             this.lastSec = sec;
         }
@@ -525,7 +525,7 @@ public class HUD : MonoBehaviour {
 
     public void SetOpponentScore(int score) {
         if (playerInfoOpponent != null) {
-            playerInfoOpponent.labelScore.text = score.ToString();
+            playerInfoOpponent.labelScore.text = "得分：" + score.ToString();
         }
     }
     

@@ -73,6 +73,20 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 		if (menuHeader != null) { menuHeader.OnMenuOpen(); }
 	}
 
+	// The main menu logs the player in when it is on screen and the account has not logged in yet
+	// in this run; later logins come from the re-login checks and the connection dialog.
+	public override void OnMenuOpened()
+	{
+		base.OnMenuOpened();
+
+		MenuMain menuMain = this as MenuMain;
+		PlayerAccount account = GameEngineSingleton<PlayerAccount>.Instance;
+		if (menuMain != null && account.loginTime == System.DateTime.MinValue && !account.IsUserLoggedIn() && !spinnerActive)
+		{
+			menuMain.TryLogin();
+		}
+	}
+
 	public override void OnMenuClose()
 	{
 		base.OnMenuClose();

@@ -68,9 +68,7 @@ public class MenuMain : Menu
         base.OnMenuOpening();
 
         var profile = GameEngineSingleton<GameProfile>.Instance;
-        // A null return target is not equal to string.Empty, so it also enters this branch; the
-        // network reset then never runs for null.
-        if (profile.returnToMenuAfterGame != string.Empty)
+        if (!string.IsNullOrEmpty(profile.returnToMenuAfterGame))
         {
             foreach (var backToMenu in backToMenus)
             {

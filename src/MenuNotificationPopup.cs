@@ -83,8 +83,7 @@ public class MenuNotificationPopup : Menu
 			layoutContent.padding.bottom = 0;
 		} else {
 			labelDescription.gameObject.SetActive (true);
-			// Bottom padding is restored from the saved top value, not the saved bottom value.
-			layoutContent.padding.bottom = layoutContentRectOffset.top;
+			layoutContent.padding.bottom = layoutContentRectOffset.bottom;
 		}
 		
 		labelAction.text = notification.ActionLabel;

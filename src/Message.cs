@@ -58,9 +58,7 @@ public class Message : MonoBehaviour
 
 
 		layoutElement.minHeight = (int)(layoutElement.minHeight * size);
-		// Uses the minHeight already scaled on the line above, so preferredHeight ends up scaled
-		// by size twice (for example 40 → 50 → 62 at size 1.25).
-		layoutElement.preferredHeight = (int)(layoutElement.minHeight * size);
+		layoutElement.preferredHeight = (int)(layoutElement.preferredHeight * size);
 		rectTransform.SetSizeWithCurrentAnchors (RectTransform.Axis.Vertical, rectTransform.rect.height*size);
 
 

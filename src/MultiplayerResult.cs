@@ -114,7 +114,7 @@ public class MultiplayerResult
             opponentCountry = null;
 
             if (reason_ != Reason.Simulate)
-                Debug.LogError("MultiplayerResult with no local player and no simulation!");
+                Debug.LogError("MultiplayerResult with no opponent player and no simulation!");
         }
     }
 

@@ -1069,7 +1069,7 @@ public class Skateboard : MonoBehaviour {
 		if(rampUpCollide>0 && other.collider.material.name.StartsWith("RampUp")) {
 			rampUpCollide--;
 		}
-		else if(floorCollide>0 && other.collider.material.name.StartsWith("Ground") || other.collider.material.name.StartsWith("Default")) {
+		else if(floorCollide>0 && (other.collider.material.name.StartsWith("Ground") || other.collider.material.name.StartsWith("Default"))) {
 			floorCollide--;
 		} else if(railCollide>0 && other.collider.material.name.StartsWith("Rail")) {
 			railCollide--;

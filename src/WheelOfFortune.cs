@@ -408,7 +408,7 @@ public class WheelOfFortune : MonoBehaviour
 
         granted = false;
 
-        GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("奖励旋转", new Dictionary<string, object>() { { "Reward", true }, { "Premium", spinIsPremium }, { "Coins", winCoins }, { "Cash", winCash } }, (result, resultArguments) =>
+        GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("RewardSpin", new Dictionary<string, object>() { { "Reward", true }, { "Premium", spinIsPremium }, { "Coins", winCoins }, { "Cash", winCash } }, (result, resultArguments) =>
         {
             if (resultArguments.ContainsKey("Spins"))
             {

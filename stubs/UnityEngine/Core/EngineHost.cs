@@ -34,6 +34,8 @@ namespace UnityEngine
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly engine = typeof(Object).Assembly;
 		static bool EngineContent(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == engine && ((t.Namespace ?? "").StartsWith("UnityEngine") || (t.Namespace ?? "").StartsWith("TMPro"));
+		// Unity's serializer never leaves a field of a [Serializable] class (UnityEvent, RectOffset...) null.
+		static bool Serialized(Type t) => t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type> { { typeof(Collider), typeof(BoxCollider) } };
 
 		// Blank placeholders for the empty engine-content fields of the game's components in the tree (see the brief in README).
@@ -54,6 +56,7 @@ namespace UnityEngine
 								if (EngineContent(elem) && f.GetValue(c) == null) f.SetValue(c, ft.IsArray ? Array.CreateInstance(elem, 0) : Activator.CreateInstance(ft));
 								continue;
 							}
+							if (Serialized(ft) && f.GetValue(c) == null) { f.SetValue(c, Activator.CreateInstance(ft, true)); continue; }
 							if (!EngineContent(ft) || !Object.IsNull(f.GetValue(c) as Object)) continue;
 							var v = Placeholder(ft, f.Name, g);
 							if (v != null) f.SetValue(c, v);

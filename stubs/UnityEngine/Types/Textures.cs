@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Texture, Texture2D (pixels kept in memory; PNG written and read back uncompressed-filter RGBA), RenderTexture, Sprite.
+// Stand-in for the Unity engine: Texture, Texture2D (pixels kept in memory; PNG in plain 8-bit RGBA written and read back), RenderTexture, Sprite.
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -1,0 +1,143 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The typed commands: wait, tap, type, axis, press, release, show, quit. Each echoes what it did.
+public class Commands
+{
+	readonly TextWriter output;
+
+	public Commands(TextWriter output)
+	{
+		this.output = output;
+	}
+
+	public void Run(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return;
+		}
+		string arg = words.Length > 1 ? words[1] : null;
+		string rest = words.Length > 2 ? words[2] : null;
+		switch (words[0])
+		{
+			case "wait": Wait(Number(arg)); break;
+			case "tap": Tap(arg, rest); break;
+			case "type": Type(arg, rest ?? ""); break;
+			case "axis": Rewired.ReInput.players.GetPlayer(0).SetAxis(arg, Number(rest)); output.WriteLine("axis " + arg + " = " + Number(rest)); break;
+			case "press": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, true); output.WriteLine("pressed " + arg); break;
+			case "release": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, false); output.WriteLine("released " + arg); break;
+			case "show": output.Write(Show()); break;
+			case "quit": Application.Quit(); EngineHost.Frame(); output.WriteLine("quit"); break;
+			default: output.WriteLine("unknown command: " + words[0]); break;
+		}
+	}
+
+	static float Number(string text)
+	{
+		float value;
+		return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0f;
+	}
+
+	// Game time, one frame a 1/60 s; while another process may be talking to this one through the
+	// relay, the frames keep to the clock.
+	void Wait(float seconds)
+	{
+		int frames = (int)Math.Round(seconds * 60f);
+		DateTime start = DateTime.UtcNow;
+		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+		{
+			EngineHost.Frame();
+			if (PhotonNetwork.connected)
+			{
+				TimeSpan ahead = start.AddSeconds((i + 1) / 60.0) - DateTime.UtcNow;
+				if (ahead > TimeSpan.Zero)
+				{
+					Thread.Sleep(ahead);
+				}
+			}
+		}
+		output.WriteLine("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s");
+	}
+
+	// The active instance of a component named by its type: the one on the open menu first.
+	static Component Find(string typeName)
+	{
+		Component[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName).ToArray<Component>();
+		GameEngineMenuManager manager = GameEngineMenuManager.menuManager;
+		Component inMenu = manager != null && manager.CurrentMenu != null ? found.FirstOrDefault(c => c.transform.IsChildOf(manager.CurrentMenu.transform)) : null;
+		return inMenu ?? found.LastOrDefault();
+	}
+
+	void Tap(string target, string arg)
+	{
+		string[] parts = (target ?? "").Split('.');
+		Component component = parts.Length == 2 ? Find(parts[0]) : null;
+		MethodInfo method = component == null ? null : component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length <= (arg == null ? 0 : 1) && m.GetParameters().All(p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string) || p.ParameterType.IsEnum));
+		if (method == null)
+		{
+			output.WriteLine("nothing to tap: " + target);
+			return;
+		}
+		object[] values = method.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();
+		method.Invoke(component, values);
+		output.WriteLine("tapped " + target + (arg != null ? " " + arg : ""));
+		EngineHost.Frame();
+	}
+
+	static object Convert(string text, System.Type type)
+	{
+		if (type.IsEnum)
+		{
+			return Enum.Parse(type, text);
+		}
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	void Type(string target, string text)
+	{
+		string[] parts = (target ?? "").Split('.');
+		Component component = parts.Length == 2 ? Find(parts[0]) : null;
+		FieldInfo field = component == null ? null : component.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		object value = field == null ? null : field.GetValue(component);
+		if (value is InputField)
+		{
+			((InputField)value).text = text;
+		}
+		else if (field != null && field.FieldType == typeof(string))
+		{
+			field.SetValue(component, text);
+		}
+		else
+		{
+			output.WriteLine("nothing to type into: " + target);
+			return;
+		}
+		output.WriteLine("typed " + target + " " + text);
+	}
+
+	// The open menu, then the texts that are active on the open menus, the header and the HUD.
+	public static string Show()
+	{
+		StringBuilder text = new StringBuilder();
+		GameEngineMenuManager manager = GameEngineMenuManager.menuManager;
+		text.AppendLine("menu: " + (manager != null && manager.CurrentMenu != null ? manager.CurrentMenu.name : "none"));
+		foreach (Component owner in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => (c is GameEngineMenu && ((GameEngineMenu)c).IsOpen) || c is MenuHeader || c is HUD))
+		{
+			foreach (Text label in owner.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+			{
+				text.AppendLine("  " + owner.name + "/" + label.name + ": " + label.text.Replace("\n", " | "));
+			}
+		}
+		return text.ToString();
+	}
+}
