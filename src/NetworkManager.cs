@@ -57,11 +57,16 @@ public class NetworkManager : GameEngineNetworkManager<NetworkManager>
 	}
 
 	/// <summary>
-	/// Chat addresses players by their PlayFab id, so chat connects (again) with the id of the
-	/// account that logged in.
+	/// After a login the manager connects to the master server (the main menu waits for that), and
+	/// chat connects (again) with the id of the account, as chat addresses players by PlayFab id.
 	/// </summary>
 	public override void PlayerAccountChanged()
 	{
+		if (!IsConnected())
+		{
+			Connect();
+		}
+
 		string playFabId = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID;
 		if (string.IsNullOrEmpty(playFabId) || playFabId == chatUserID)
 		{

@@ -89,7 +89,14 @@ public class Commands
 			return;
 		}
 		object[] values = method.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();
-		method.Invoke(component, values);
+		try
+		{
+			method.Invoke(component, values);
+		}
+		catch (TargetInvocationException e)
+		{
+			Debug.LogException(e.InnerException);
+		}
 		output.WriteLine("tapped " + target + (arg != null ? " " + arg : ""));
 		EngineHost.Frame();
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 // The scenes' setups: the objects each scene holds and that the code looks up, built from the
 // game's own classes. What the inspector would set to engine content is left to the placeholders.
@@ -52,6 +53,33 @@ public static class Scenes
 		return Add<RectTransform>("Templates", canvas, false);
 	}
 
+	// A paged scroll view over its content panel.
+	static GameEngineSnapScrollView SnapScroll(Transform parent)
+	{
+		ScrollRect scroll = Add<ScrollRect>("ScrollView", parent);
+		scroll.content = Add<RectTransform>("Content", scroll.transform);
+		scroll.vertical = false;
+		return scroll.gameObject.AddComponent<GameEngineSnapScrollView>();
+	}
+
+	// A mode card of the mode menu, opening its menu or starting its mode.
+	static T Card<T>(string name, MenuGameMode gameMode, Menu menu) where T : MenuButtonGameMode
+	{
+		T card = Add<T>(name, gameMode.transform);
+		card.gameObject.AddComponent<Button>();
+		card.menuGameMode = gameMode;
+		card.menu = menu;
+		return card;
+	}
+
+	// An image with an animator, as the header's animated badges are.
+	static Image Animated(string name, Transform parent)
+	{
+		Image image = Add<Image>(name, parent);
+		image.gameObject.AddComponent<Animator>();
+		return image;
+	}
+
 	// An item the scene names, the same object as the one the Items prefab lists.
 	static GameEngineItemDefinition Item(string name)
 	{
@@ -71,6 +99,9 @@ public static class Scenes
 		header.gameObject.tag = "MenuHeader";
 		header.prefabDialog = dialog;
 		header.rankStatus = Add<RankStatus>("RankStatus", header.transform);
+		header.flareImage = Animated("Flare", header.transform);
+		header.spinImage = Animated("Spin", header.transform);
+		header.imageMessages = Animated("Messages", header.transform);
 		header.rewardPlayedTutorial = Item("RewardPlayedTutorial");
 		header.itemFreeCoinsVideo = Item("FreeCoinsVideo");
 		header.itemsCoinOffers = new List<GameEngineItemDefinition>();
@@ -128,9 +159,19 @@ public static class Scenes
 		main.backToMenus = new Menu[] { gameMode, freeRide, online, matchResult };
 
 		gameMode.menuMain = main;
+		MenuButtonGameModeTutorial tutorial = Card<MenuButtonGameModeTutorial>("Tutorial", gameMode, null);
+		tutorial.levelDefinitionTutorial = Resources.Load<GameProfile>("GameProfile").levelDefinitions.Find(l => l.sceneName.StartsWith("Level_Tutorial"));
+		MenuButtonGameMode freeRideCard = Card<MenuButtonGameMode>("FreeRide", gameMode, freeRide);
+		MenuButtonGameMode onlineCard = Card<MenuButtonGameMode>("OnlineChallenges", gameMode, online);
+		onlineCard.requiresLogin = true;
+		gameMode.menuButtonGameModes = new MenuButtonGameMode[] { tutorial, freeRideCard, onlineCard, Card<MenuButtonGameModeFreeCoins>("FreeCoins", gameMode, null) };
 		gameMode.rewardPlayedTutorial = header.rewardPlayedTutorial;
 		gameMode.rewardOpenedRewardsMenu = Item("RewardOpenedRewardsMenu");
+		gameMode.labelFreeCoins = Add<GameEnginePlayerAccountCurrencyLabelRepresentation>("LabelFreeCoins", gameMode.transform);
 		freeRide.menuGameModeSelect = gameMode;
+		freeRide.scrollViewLevels = SnapScroll(freeRide.transform);
+		freeRide.panelLevelNodes = freeRide.scrollViewLevels.GetComponent<ScrollRect>().content;
+		freeRide.prefabPanelLevelNode = Template<PanelLevelNode>(templates);
 		freeRide.menuMain = main;
 		freeRide.menuItems = shop;
 		freeRide.prefabDialog = dialog;
