@@ -10,10 +10,7 @@ public class BootTests
 {
 	static MenuHeader Boot()
 	{
-		EngineHost.Reset();
-		Scenes.Register();
-		SceneManager.LoadScene("Menu");
-		EngineHost.Run(3f);
+		TestGame.Boot();
 		GameEngineMenu menu = GameEngineMenuManager.menuManager.CurrentMenu;
 		Assert.True(menu is MenuMain && menu.IsOpen);
 		Assert.True(GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn());
@@ -23,9 +20,7 @@ public class BootTests
 	[Fact]
 	public void BootsIntoMainMenuAndLogsInToTheSameAccountAgain()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "BootTests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+		string folder = TestGame.NewDataFolder();
 
 		MenuHeader header = Boot();
 		string name = header.labelUserName.text;

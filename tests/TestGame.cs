@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine is one per process: the tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Boots the game as the start does, on a data folder of its own (a device of its own).
+public static class TestGame
+{
+	public static string NewDataFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+		return folder;
+	}
+
+	// Into the main menu, logged in.
+	public static void Boot()
+	{
+		EngineHost.Reset();
+		Scenes.Register();
+		SceneManager.LoadScene("Menu");
+		EngineHost.Run(3f);
+	}
+}
