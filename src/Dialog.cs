@@ -3,10 +3,12 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A message box with up to two buttons, made from a prefab for one use and pushed with PushMenu.
-/// A button runs its handler with the dialog and then pops and destroys the dialog, unless
-/// dontCloseOnButtonClick is set (the handler then pops it itself). A button whose label has no
-/// text is hidden. Closing with back or cancel counts as the left or right button when
-/// onCloseIsLeft or onCloseIsRight is set.
+/// A button pops and destroys the dialog and then runs its handler with it, unless
+/// dontCloseOnButtonClick is set (the handler then pops it itself). Popping first makes the menu
+/// under the dialog current again, so a handler that shows another menu closes that one rather
+/// than leaving it on the manager's push stack. A button whose label has no text is hidden.
+/// Closing with back or cancel counts as the left or right button when onCloseIsLeft or
+/// onCloseIsRight is set.
 /// </summary>
 public class Dialog : Menu
 {
@@ -36,16 +38,16 @@ public class Dialog : Menu
 
 	public void OnLeftButtonClicked()
 	{
-		RunLeftButton();
-
 		if (!dontCloseOnButtonClick) { Close(); }
+
+		RunLeftButton();
 	}
 
 	public void OnRightButtonClicked()
 	{
-		RunRightButton();
-
 		if (!dontCloseOnButtonClick) { Close(); }
+
+		RunRightButton();
 	}
 
 	// Back button or cancel key.
@@ -75,8 +77,8 @@ public class Dialog : Menu
 		if (onRightButton != null) { onRightButton(this); }
 	}
 
-	// Pops the dialog if it is still on top (a handler may have shown another menu already) and
-	// destroys it.
+	// Pops the dialog if it is still on top and destroys it (at the end of the frame, so the
+	// handler still gets it).
 	void Close()
 	{
 		CancelInvoke();

@@ -316,12 +316,11 @@ public abstract class GameEnginePlayerAccount<T>: GameEngineSingleton<T> where T
         {
             userProfile.userVirtualCurrency = _userVirtualCurrency;
             userProfile.userVirtualCurrencyRechargeTimes = _userVirtualCurrencyRechargeTimes;
+            UpdateOfflineStorage();
             OnVirtualCurrencyChanged();
         }
 
         OnAccountInfoUpdated();
-
-        UpdateOfflineStorage();
     }
 
     public virtual GameEnginePlayerAccountError FormatError(PlayFabError _error)

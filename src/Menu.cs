@@ -5,7 +5,8 @@ using ExitGames.Client.Photon;
 /// <summary>
 /// A game menu: opens and closes its header with it, shows a spinner while a server call runs,
 /// and while open and notificationsEnabled shows what the account reports (a notification popup,
-/// an incoming challenge). Every network and chat callback is a no-op here; menus that call
+/// a server reward, an incoming challenge), asking the server for new notifications once each
+/// time it opens. Every network and chat callback is a no-op here; menus that call
 /// NetworkManager.AddListener override the ones they need.
 /// </summary>
 public class Menu : GameEngineMenu, INetworkManagerListener
@@ -19,6 +20,7 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 
 	private string spinnerDefaultText;
 	private float timeSinceNotificationCheck = 0f;
+	private bool notificationsAsked = false;
 
 	public override void Awake()
 	{
@@ -31,11 +33,13 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 		}
 
 		GameEnginePlayerAccount<PlayerAccount>.onNotificationReceived += OnNotificationReceived;
+		GameEnginePlayerAccount<PlayerAccount>.onRewardReceived += OnRewardReceived;
 	}
 
 	public virtual void OnDestroy()
 	{
 		GameEnginePlayerAccount<PlayerAccount>.onNotificationReceived -= OnNotificationReceived;
+		GameEnginePlayerAccount<PlayerAccount>.onRewardReceived -= OnRewardReceived;
 	}
 
 	public override void Update()
@@ -52,6 +56,11 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 			if (notificationsEnabled && timeSinceNotificationCheck >= 1f)
 			{
 				timeSinceNotificationCheck = 0f;
+				if (!notificationsAsked)
+				{
+					notificationsAsked = true;
+					GameEngineSingleton<PlayerAccount>.Instance.CheckNotifications();
+				}
 				ShowPendingNotification();
 			}
 		}
@@ -69,6 +78,7 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 
 		timeSinceOpenMenu = 0f;
 		timeSinceNotificationCheck = 0f;
+		notificationsAsked = false;
 
 		if (menuHeader != null) { menuHeader.OnMenuOpen(); }
 	}
@@ -169,6 +179,11 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 			return;
 		}
 
+		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Reward) && ShowReward())
+		{
+			return;
+		}
+
 		foreach (GameEnginePlayerAccountNotification.NotificationType type in System.Enum.GetValues(typeof(GameEnginePlayerAccountNotification.NotificationType)))
 		{
 			if (NotificationCanShow(type))
@@ -187,6 +202,29 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 	{
 		menuManager.PushMenu(menuManager.menuNotificationPopup);
 		menuManager.menuNotificationPopup.ShowNotification(notification);
+	}
+
+	// A reward item the server put in the inventory (e.g. a welcome gift) shows in the reward
+	// popup, whose button consumes it.
+	void OnRewardReceived()
+	{
+		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Reward))
+		{
+			ShowReward();
+		}
+	}
+
+	bool ShowReward()
+	{
+		GameEnginePlayerAccountReward reward = GameEngineSingleton<PlayerAccount>.Instance.GetPopupableReward();
+		if (reward == null || menuManager.menuRewardPopup == null)
+		{
+			return false;
+		}
+
+		menuManager.PushMenu(menuManager.menuRewardPopup);
+		menuManager.menuRewardPopup.ShowReward(reward);
+		return true;
 	}
 
 

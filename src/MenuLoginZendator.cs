@@ -202,6 +202,7 @@ public class MenuLoginZendator : Menu
     public void OnLoginGooglePlay()
     {
         ShowSpinner();
+        GameEngineSingleton<PlayerAccount>.Instance.LoginWithGooglePlay(OnLoginResult, OnLoginError);
     }
 
     public void OnLoginGameCenter()

@@ -202,6 +202,7 @@ public class MenuMain : Menu
         Version recommendedVersion = new Version(recommendedVersionString);
         Version currentVersion = new Version(GameEngine.buildConfiguration.gameVersion);
         Debug.LogError("1111111111111");
+        OnVersionOk(null);
     }
 
     public void OnVersionOk(Dialog dialog)
@@ -225,7 +226,7 @@ public class MenuMain : Menu
         else
         {
             notificationsEnabled = false;
-            GameEngineSingleton<PlayerAccount>.Instance.Login();
+            GameEngineSingleton<PlayerAccount>.Instance.Login(null, error => OnConnectionFailed(new GameEnginePlayerAccountLoginResult { error = error }, null));
         }
     }
 
@@ -237,6 +238,7 @@ public class MenuMain : Menu
     public override void OnNetworkConnectFailed(DisconnectCause cuase)
     {
         base.OnNetworkConnectFailed(cuase);
+        OnConnectionFailed(null, cuase);
     }
 
     public override void OnNetworkConnectedMaster()

@@ -32,13 +32,23 @@ public class Commands
 			case "wait": Wait(Number(arg)); break;
 			case "tap": Tap(arg, rest); break;
 			case "type": Type(arg, rest ?? ""); break;
-			case "axis": Rewired.ReInput.players.GetPlayer(0).SetAxis(arg, Number(rest)); output.WriteLine("axis " + arg + " = " + Number(rest)); break;
+			case "axis": Axis(line.Trim().Substring(4).Trim()); break;
 			case "press": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, true); output.WriteLine("pressed " + arg); break;
 			case "release": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, false); output.WriteLine("released " + arg); break;
 			case "show": output.Write(Show()); break;
 			case "quit": Application.Quit(); EngineHost.Frame(); output.WriteLine("quit"); break;
 			default: output.WriteLine("unknown command: " + words[0]); break;
 		}
+	}
+
+	// "axis Move Horizontal 1": the name may hold spaces, the value is the last word.
+	void Axis(string nameAndValue)
+	{
+		int space = nameAndValue.LastIndexOf(' ');
+		string name = space < 0 ? nameAndValue : nameAndValue.Substring(0, space).Trim();
+		float value = Number(space < 0 ? null : nameAndValue.Substring(space + 1));
+		Rewired.ReInput.players.GetPlayer(0).SetAxis(name, value);
+		output.WriteLine("axis " + name + " = " + value.ToString(CultureInfo.InvariantCulture));
 	}
 
 	static float Number(string text)
@@ -68,10 +78,14 @@ public class Commands
 		output.WriteLine("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s");
 	}
 
-	// The active instance of a component named by its type: the one on the open menu first.
+	// The active instance of a component named by its type (or "Object/Type": on the object of that
+	// name): the one on the open menu first.
 	static Component Find(string typeName)
 	{
-		Component[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName).ToArray<Component>();
+		int slash = typeName.LastIndexOf('/');
+		string objectName = slash < 0 ? null : typeName.Substring(0, slash);
+		typeName = typeName.Substring(slash + 1);
+		Component[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName && (objectName == null || c.name == objectName)).ToArray<Component>();
 		GameEngineMenuManager manager = GameEngineMenuManager.menuManager;
 		Component inMenu = manager != null && manager.CurrentMenu != null ? found.FirstOrDefault(c => c.transform.IsChildOf(manager.CurrentMenu.transform)) : null;
 		return inMenu ?? found.LastOrDefault();

@@ -72,6 +72,15 @@ public static class Scenes
 		return card;
 	}
 
+	// A player's panel on the HUD: name, time, score, rank and speech bubble.
+	static PlayerInfo Info(string name, Transform parent)
+	{
+		PlayerInfo info = Add<PlayerInfo>(name, parent);
+		info.rankStatus = Add<RankStatus>("RankStatus", info.transform);
+		info.speechBubble = Add<SpeechBubble>("SpeechBubble", info.transform);
+		return info;
+	}
+
 	// An image with an animator, as the header's animated badges are.
 	static Image Animated(string name, Transform parent)
 	{
@@ -84,6 +93,36 @@ public static class Scenes
 	static GameEngineItemDefinition Item(string name)
 	{
 		return Resources.Load<GameEngineItemDefinition>(name);
+	}
+
+	// A panel of the shop: its items are made in the content of its scroll view.
+	static GameEngineShopPanel ShopPanel(string name, Transform shop)
+	{
+		GameEngineShopPanel panel = Add<GameEngineShopPanel>(name, shop, false);
+		panel.scrollView = List("ScrollView", panel.transform);
+		panel.scrollRect = panel.scrollView.GetComponent<ScrollRect>();
+		return panel;
+	}
+
+	// A tile of the shop's overview: it opens the items of these categories of a store on a panel.
+	static void ShopNode(MenuShop shop, GameEngineShopPanel panel, string storeID, string categories, string header, string headerSmall)
+	{
+		ShopCategoryNode node = Add<ShopCategoryNode>(categories, shop.shopCategoryOverview.transform);
+		node.gameObject.AddComponent<Button>();
+		node.gameObject.AddComponent<CanvasGroup>();
+		node.shopPanel = panel;
+		node.storeID = storeID;
+		node.categories = categories;
+		node.headerText = header;
+		node.headerTextSmall = headerSmall;
+	}
+
+	// A node of the reward popup's list, animated as it is revealed.
+	static T RewardNode<T>(Transform templates) where T : GameEngineRewardPopupNode
+	{
+		T node = Template<T>(templates);
+		node.gameObject.AddComponent<Animator>();
+		return node;
 	}
 
 	static void Menu()
@@ -106,6 +145,10 @@ public static class Scenes
 		header.itemFreeCoinsVideo = Item("FreeCoinsVideo");
 		header.itemsCoinOffers = new List<GameEngineItemDefinition>();
 		header.itemsSpins = new List<GameEngineItemDefinition>();
+		header.buttonOffer = Add<Image>("ButtonOffer", header.transform).gameObject.AddComponent<Button>();
+		header.labelOfferTimeLeft = Add<Text>("labelOfferTimeLeft", header.buttonOffer.transform);
+		header.panelSpinAvailable = Add<RectTransform>("PanelSpinAvailable", header.transform);
+		header.labelSpinAvailable = Add<Text>("labelSpinAvailable", header.panelSpinAvailable);
 
 		CustomerService service = Add<CustomerService>("CustomerService", canvas, false);
 		foreach (string child in new[] { "btnCustomerService", "btnHide" })
@@ -193,18 +236,182 @@ public static class Scenes
 		matchResult.itemCoinDoubler = Item("CoinDoubler");
 		shop.menuGameModeSelect = gameMode;
 		shop.menuMain = main;
+		shop.shopCategoryOverview = Add<ShopCategoryOverview>("ShopCategoryOverview", shop.transform);
+		shop.showPanelItems = ShopPanel("ShopPanelItems", shop.transform);
+		shop.shopPanelCurrency = ShopPanel("ShopPanelCurrency", shop.transform);
+		ShopNode(shop, shop.showPanelItems, "Items", "Boards", "滑板", "选择你的滑板");
+		ShopNode(shop, shop.showPanelItems, "Items", "Items", "物品", "为比赛做好准备");
+		ShopNode(shop, shop.shopPanelCurrency, "Currency", "Coins,Cash", "硬币", "获取更多硬币");
+		ShopNode(shop, shop.showPanelItems, "Rewards", "Rewards", "免费奖励", "免费赚取硬币");
 		options.prefabDialog = dialog;
 		options.menuGameMode = gameMode;
 		profile.menuLoginZendator = login;
+		profile.panelProfile = Add<PanelProfile>("PanelProfile", profile.transform);
+		profile.panelProfile.rankStatus = Add<RankStatus>("RankStatus", profile.panelProfile.transform);
+		profile.panelProfile.countryFlags = Resources.Load<GameProfile>("GameProfile").countryFlags;
 		leaderboard.menuProfilePopup = profilePopup;
 		friends.menuLogin = login;
 		friends.menuProfilePopup = profilePopup;
 		wheel.prefabDialog = dialog;
 		wheel.itemPurchasePremiumSpin = Item("PremiumSpin");
+		wheel.wheelOfFurtune = Add<WheelOfFortune>("WheelOfFortune", wheel.transform);
+		wheel.wheelOfFurtune.menuHeader = header;
+		wheel.wheelOfFurtune.menuWheel = wheel;
+		wheel.wheelOfFurtune.wheelPies = new WheelPie[12];
+		for (int i = 0; i < 12; i++)
+		{
+			wheel.wheelOfFurtune.wheelPies[i] = Add<WheelPie>("Pie" + i, wheel.wheelOfFurtune.transform);
+		}
+		login.panelLogin = Add<RectTransform>("PanelLogin", login.transform);
+		login.labelStatusLogin = Add<Text>("labelStatusLogin", login.panelLogin);
+		login.panelRegister = Add<RectTransform>("PanelRegister", login.transform);
+		login.labelStatusRegister = Add<Text>("labelStatusRegister", login.panelRegister);
+		login.panelForgotPassword = Add<RectTransform>("PanelForgotPassword", login.transform);
+		login.labelStatusForgotPassword = Add<Text>("labelStatusForgotPassword", login.panelForgotPassword);
+		offer.panelTime = Add<Image>("PanelTime", offer.transform).rectTransform;
+		offer.panelButton = Add<Image>("PanelButton", offer.transform).rectTransform;
+		reward.prefabRewardsNode = RewardNode<GameEngineRewardPopupNode>(templates);
+		reward.prefabRewardsNodeCurrency = RewardNode<GameEngineRewardPopupNodeCurrency>(templates);
+		messages.scrollView = List("ScrollView", messages.transform);
+		messages.scrollRect = messages.scrollView.GetComponent<ScrollRect>();
+		messages.buttonBack = Focusable("buttonBack", messages.transform);
+		messages.prefabNewsEntry = Template<NewsEntry>(templates);
+		messages.prefabNewsEntry.gameObject.AddComponent<Button>();
+		messages.prefabNewsEntry.gameObject.AddComponent<GameEngineFocusable>();
+		notification.images = new List<MenuTitleNewsImages>();
+		notification.sounds = new List<MenuTitleNewsSounds>();
+		// The more games menu clones the first entry of its list once per game.
+		moreGames.gameObject.AddComponent<AudioSource>();
+		moreGames.scrollRect = SnapScroll(moreGames.transform).GetComponent<ScrollRect>();
+		moreGames.entriesList = moreGames.scrollRect.content;
+		moreGames.prefabGameEngineMoreGames = Resources.Load<GameEngineMoreGames>("GameEngineMoreGames");
+		Add<GameEngineMoreGamesEntry>("Entry", moreGames.entriesList);
 		challenge.menuOnlineChallenges = online;
 		challenge.menuProfilePopup = profilePopup;
 		challenge.rankStatus = Add<RankStatus>("RankStatus", challenge.transform);
+		Online(templates, header, online, match, matchResult, friends, leaderboard, profilePopup);
 		header.gameObject.SetActive(true);
+	}
+
+	// A list in a scroll view: the view, its scroll rect and the rect's content.
+	static GameEngineScrollView List(string name, Transform parent)
+	{
+		ScrollRect scroll = Add<ScrollRect>(name, parent);
+		scroll.viewport = Add<RectTransform>("Viewport", scroll.transform);
+		scroll.content = Add<RectTransform>("Content", scroll.viewport);
+		GameEngineScrollView view = scroll.gameObject.AddComponent<GameEngineScrollView>();
+		view.content = scroll.content;
+		return view;
+	}
+
+	// A button that gamepad navigation links to its neighbours.
+	static Button Focusable(string name, Transform parent)
+	{
+		Button button = Add<Button>(name, parent);
+		button.gameObject.AddComponent<Image>();
+		button.gameObject.AddComponent<GameEngineFocusable>();
+		return button;
+	}
+
+	static GameEnginePlayerAccountCurrencyLabelRepresentation Currency(string name, Transform parent)
+	{
+		return Add<GameEnginePlayerAccountCurrencyLabelRepresentation>(name, parent);
+	}
+
+	// A player's card in the match and result menus.
+	static PlayerMatchPreviewNode Preview(string name, Transform parent)
+	{
+		PlayerMatchPreviewNode node = Add<PlayerMatchPreviewNode>(name, parent);
+		node.rankStatus = Add<RankStatus>("RankStatus", node.transform);
+		return node;
+	}
+
+	static LeaderboardEntry LeaderboardRow(Transform parent)
+	{
+		LeaderboardEntry entry = Add<LeaderboardEntry>("LeaderboardEntry", parent);
+		entry.gameObject.AddComponent<Button>();
+		entry.gameObject.AddComponent<GameEngineFocusable>();
+		entry.rankStatus = Add<RankStatus>("RankStatus", entry.transform);
+		return entry;
+	}
+
+	static PanelLeaderboard Leaderboard(Transform parent, Transform templates, MenuPlayerProfilePopup profilePopup)
+	{
+		PanelLeaderboard panel = Add<PanelLeaderboard>("PanelLeaderboard", parent);
+		panel.playerEntry = LeaderboardRow(panel.transform);
+		panel.prefabLeaderboardEntry = LeaderboardRow(templates);
+		panel.scrollView = List("ScrollView", panel.transform);
+		panel.scrollRect = panel.scrollView.GetComponent<ScrollRect>();
+		panel.menuProfilePopup = profilePopup;
+		return panel;
+	}
+
+	// The online menus: events, match, result, friends, leaderboards.
+	static void Online(Transform templates, MenuHeader header, MenuOnlineChallenges online, MenuMatch match, MenuMatchResult matchResult, MenuFriends friends, MenuLeaderboard leaderboard, MenuPlayerProfilePopup profilePopup)
+	{
+		PanelEventCollections collections = Add<PanelEventCollections>("PanelEventCollections", online.transform);
+		EventCollectionButton collectionButton = Template<EventCollectionButton>(templates);
+		collectionButton.gameObject.AddComponent<Image>();
+		collectionButton.labelLockedCurrency = Currency("LabelLockedCurrency", collectionButton.transform);
+		collections.prefabEventCollectionButton = collectionButton;
+		online.panelEventCollections = collections;
+		online.scrollViewEvents = SnapScroll(online.transform);
+		PanelEventNode node = Template<PanelEventNode>(templates);
+		node.gameObject.AddComponent<CanvasGroup>();
+		node.labelWatchVideoPrice = Currency("LabelWatchVideoPrice", node.transform);
+		node.labelEventPrize = Currency("LabelEventPrize", node.transform);
+		node.itemFreeCoinsVideo = header.itemFreeCoinsVideo;
+		online.prefabEventNode = node;
+		online.panelFriends = Add<RectTransform>("PanelFriends", online.transform);
+		online.scrollViewFriends = List("ScrollViewFriends", online.panelFriends);
+		online.scrollRectFriends = online.scrollViewFriends.GetComponent<ScrollRect>();
+		online.panelHistory = Add<RectTransform>("PanelHistory", online.transform);
+		online.scrollViewHistory = List("ScrollViewHistory", online.panelHistory);
+		online.scrollRectHistory = online.scrollViewHistory.GetComponent<ScrollRect>();
+		online.panelEventInfo = Add<PanelEventInfo>("PanelEventInfo", online.transform);
+		online.panelEventInfo.labelFee = Currency("LabelFee", online.panelEventInfo.transform);
+		online.panelEventInfo.labelPrize = Currency("LabelPrize", online.panelEventInfo.transform);
+		online.panelEventCollectionInfo = Add<PanelEventCollectionInfo>("PanelEventCollectionInfo", online.transform);
+		online.panelLeaderboard = Leaderboard(online.transform, templates, profilePopup);
+		online.panelViews = new RectTransform[] { online.panelFriends, online.panelHistory, (RectTransform)online.panelEventInfo.transform, (RectTransform)online.panelEventCollectionInfo.transform, (RectTransform)online.panelLeaderboard.transform };
+		online.focusableHeaderFriends = Focusable("HeaderFriends", online.panelFriends).GetComponent<GameEngineFocusable>();
+		online.focusableManageFriends = Focusable("ManageFriends", online.panelFriends).GetComponent<GameEngineFocusable>();
+		online.focusableHeaderHistory = Focusable("HeaderHistory", online.panelHistory).GetComponent<GameEngineFocusable>();
+		online.focusableHeaderLeaderboard = Focusable("HeaderLeaderboard", online.panelLeaderboard.transform).GetComponent<GameEngineFocusable>();
+		FriendEntry friend = Template<FriendEntry>(templates);
+		friend.buttonChallenge = Focusable("buttonChallenge", friend.transform);
+		friend.buttonViewProfile = Focusable("buttonViewProfile", friend.transform);
+		online.prefabFriendEntry = friend;
+		friends.prefabFriendEntry = friend;
+		HistoryEntry history = Template<HistoryEntry>(templates);
+		history.buttonViewProfile = Focusable("buttonViewProfile", history.transform);
+		online.prefabHistoryEntry = history;
+		online.prefabLeaderboardEntry = online.panelLeaderboard.prefabLeaderboardEntry;
+
+		match.menuHeader = header;
+		match.playerPreviewNodeOwn1vs1 = Preview("PreviewOwn", match.transform);
+		match.playerPreviewNodeOther1vs1 = Preview("PreviewOther", match.transform);
+		match.coinMoverOwn = Add<CoinMover>("CoinMoverOwn", match.transform);
+		match.coinMoverOther = Add<CoinMover>("CoinMoverOther", match.transform);
+		match.searchPics = new Sprite[] { Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), Vector2.zero) };
+		matchResult.previewOwn = Preview("PreviewOwn", matchResult.transform);
+		matchResult.previewOther = Preview("PreviewOther", matchResult.transform);
+		matchResult.coinMoverOwn = Add<CoinMover>("CoinMoverOwn", matchResult.transform);
+		matchResult.coinMoverOther = Add<CoinMover>("CoinMoverOther", matchResult.transform);
+		matchResult.prefabDialog = Template<DialogTextAndImage>(templates);
+
+		friends.scrollView = List("ScrollView", friends.transform);
+		friends.scrollRect = friends.scrollView.GetComponent<ScrollRect>();
+		friends.buttonBack = Focusable("buttonBack", friends.transform);
+		friends.buttonAdd = Focusable("buttonAdd", friends.transform);
+		leaderboard.panelLeaderboard = Leaderboard(leaderboard.transform, templates, profilePopup);
+		leaderboard.buttonBack = Focusable("buttonBack", leaderboard.transform);
+		leaderboard.buttonTournamentDaily = Focusable("buttonTournamentDaily", leaderboard.transform);
+		leaderboard.buttonTournamentWeekly = Focusable("buttonTournamentWeekly", leaderboard.transform);
+		leaderboard.buttonTournamentLeague = Focusable("buttonTournamentLeague", leaderboard.transform);
+		profilePopup.panelProfile = Add<PanelProfile>("PanelProfile", profilePopup.transform);
+		profilePopup.panelProfile.rankStatus = Add<RankStatus>("RankStatus", profilePopup.panelProfile.transform);
+		profilePopup.panelProfile.countryFlags = Resources.Load<GameProfile>("GameProfile").countryFlags;
 	}
 
 	static void Level()
@@ -225,8 +432,11 @@ public static class Scenes
 		hud.menuSummaryMultiplayer = Menu<MenuSummaryMultiplayer>(canvas);
 		hud.menuRecord = Menu<MenuRecord>(canvas);
 		hud.menuPlayerProfilePopup = Menu<MenuPlayerProfilePopup>(canvas);
+		hud.playerInfoLeft = Info("PlayerInfoLeft", canvas);
+		hud.playerInfoRight = Info("PlayerInfoRight", canvas);
 
 		Game game = global.gameObject.AddComponent<Game>();
+		global.gameObject.AddComponent<PhotonView>();
 		GameSynchronizer synchronizer = global.gameObject.AddComponent<GameSynchronizer>();
 		global.hud = hud;
 		global.game = game;
@@ -236,12 +446,17 @@ public static class Scenes
 		game.gameSynchronizer = synchronizer;
 		game.joypad = Add<Joypad>("Joypad", canvas);
 		game.messages = Add<Messages>("Messages", canvas);
+		Message message = Template<Message>(templates);
+		message.gameObject.AddComponent<CanvasGroup>();
+		message.gameObject.AddComponent<LayoutElement>();
+		game.messages.prefabMessage = message.gameObject;
 		game.itemExtraTime = Item("ItemExtraTime");
 
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraMove>();
+		game.mainCamera = camera.GetComponent<Camera>();
 		new GameObject("Recorder").AddComponent<Recorder>().game = game;
 
 		Transform level = new GameObject("Level").transform;
@@ -251,6 +466,14 @@ public static class Scenes
 		ground.transform.position = new Vector3(0f, -0.5f, 0f);
 		ground.AddComponent<BoxCollider>().sharedMaterial = new PhysicMaterial("Ground");
 		Add<SpawnPointController>("SpawnPoints", level);
+		// The intro's camera flight around the start, which the start button skips.
+		new GameObject("CameraRotate (Lookat)").transform.SetParent(level, false);
+		for (int i = 1; i <= 2; i++)
+		{
+			Camera rotate = new GameObject("CameraRotate (" + i + ")").AddComponent<Camera>();
+			rotate.transform.SetParent(level, false);
+			rotate.transform.position = new Vector3(0f, 4f + 4f * i, -8f - 8f * i);
+		}
 		List<StartPosition> starts = new List<StartPosition>();
 		for (int i = 0; i < 2; i++)
 		{
@@ -263,11 +486,39 @@ public static class Scenes
 		game.startPositionPlayer1 = starts[0];
 		game.startPositionPlayer2 = starts[1];
 
-		PlayerSkater skater = new GameObject("PlayerSkater").AddComponent<PlayerSkater>();
-		skater.gameObject.SetActive(false);
-		skater.transform.SetParent(templates, false);
-		skater.skater = skater.gameObject.AddComponent<Stick>();
-		skater.skateboard = skater.gameObject.AddComponent<Skateboard>();
-		game.prefabPlayer = skater;
+		game.prefabPlayer = Resources.Load<PlayerSkater>("PlayerSkater");
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Level_Tutorial"))
+		{
+			TutorialSteps(level, canvas);
+		}
+	}
+
+	// The tutorial's signs of steps 1 to 6 (step 1 with the goal at the end of its lane), the
+	// finger that shows the moves and the tutor.
+	static void TutorialSteps(Transform level, Transform hud)
+	{
+		for (int i = 1; i <= 6; i++)
+		{
+			Transform step = new GameObject("Step" + i).transform;
+			step.SetParent(level, false);
+			new GameObject("Glitter").AddComponent<ParticleSystem>().transform.SetParent(step, false);
+			if (i == 1)
+			{
+				Trigger("TutorialTrigger2", step, new Vector3(30f, 1f, 0f), new Vector3(2f, 2f, 10f));
+			}
+		}
+		Add<Image>("TutorFinger", hud).gameObject.AddComponent<Animator>();
+		Add<Animator>("TutorStickman", hud);
+	}
+
+	// A trigger box of the level, which the board tells by its material's name.
+	static void Trigger(string material, Transform parent, Vector3 position, Vector3 size)
+	{
+		BoxCollider box = new GameObject(material).AddComponent<BoxCollider>();
+		box.transform.SetParent(parent, false);
+		box.transform.localPosition = position;
+		box.size = size;
+		box.isTrigger = true;
+		box.sharedMaterial = new PhysicMaterial(material);
 	}
 }

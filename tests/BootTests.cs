@@ -11,8 +11,7 @@ public class BootTests
 	static MenuHeader Boot()
 	{
 		TestGame.Boot();
-		GameEngineMenu menu = GameEngineMenuManager.menuManager.CurrentMenu;
-		Assert.True(menu is MenuMain && menu.IsOpen);
+		Assert.True(GameEngineMenuManager.menuManager.menuMain.IsOpen);
 		Assert.True(GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn());
 		return UnityEngine.Object.FindObjectOfType<MenuHeader>();
 	}

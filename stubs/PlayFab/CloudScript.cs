@@ -99,14 +99,15 @@ namespace PlayFab
 			if (s.FreeTarget < 0) s.FreeTarget = Title.Random(pies["Free"].Count);
 			if (s.PremiumTarget < 0) s.PremiumTarget = Title.Random(pies["Premium"].Count);
 			int free = t.Balance(t.Me, "SF"), premium = t.Balance(t.Me, "SP");
+			bool video = free == 0 && s.VideoSpinDay != Today(t);   // offered on the wheel shown once the free spin is used
 			JObject Wheel(string kind, int target, bool canSpin, bool video) => new JObject
 			{
 				["Target"] = target, ["Premium"] = kind == "Premium", ["CanSpin"] = canSpin, ["VideoSpinAvailable"] = video, ["cancelled"] = false, ["Pies"] = pies[kind].DeepClone()
 			};
 			var spins = new JObject
 			{
-				["Free"] = Wheel("Free", s.FreeTarget, free > 0, free == 0 && s.VideoSpinDay != Today(t)),
-				["Premium"] = Wheel("Premium", s.PremiumTarget, premium > 0, false)
+				["Free"] = Wheel("Free", s.FreeTarget, free > 0, video),
+				["Premium"] = Wheel("Premium", s.PremiumTarget, premium > 0, video)
 			};
 			return WithInventory(t, new JObject { ["Spins"] = spins });
 		}

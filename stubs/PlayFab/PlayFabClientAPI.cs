@@ -212,11 +212,13 @@ namespace PlayFab
 				};
 			});
 
+		// A friend without Facebook comes with an empty FacebookInfo (no id): the game reads FacebookInfo.FacebookId of every
+		// friend and offers Remove exactly for those without an id.
 		public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> resultCallback, Action<PlayFabError> errorCallback) =>
 			Call(request, resultCallback, errorCallback, (t, r) => new GetFriendsListResult
 			{
 				Friends = t.Me.Friends.Where(id => t.State.Players.ContainsKey(id)).Select(id => t.Player(id))
-					.Select(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, TitleDisplayName = f.DisplayName, Username = f.Username, Profile = t.Profile(f) }).ToList()
+					.Select(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, TitleDisplayName = f.DisplayName, Username = f.Username, FacebookInfo = new UserFacebookInfo(), Profile = t.Profile(f) }).ToList()
 			});
 
 		public static void AddFriend(AddFriendRequest request, Action<AddFriendResult> resultCallback, Action<PlayFabError> errorCallback) =>

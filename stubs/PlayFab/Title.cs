@@ -50,6 +50,7 @@ namespace PlayFab
 		public string PlayFabId, Username, PasswordHash, Email, DisplayName, AvatarUrl;
 		public DateTime Created;
 		public DateTime? LastLogin;
+		public CountryCode? Country;   // where the last login came from
 		public List<string> Devices = new List<string>(), Friends = new List<string>();
 		public Dictionary<string, int> Currency = new Dictionary<string, int>(), Stats = new Dictionary<string, int>();
 		public Dictionary<string, DateTime> RechargeFrom = new Dictionary<string, DateTime>();
@@ -75,9 +76,11 @@ namespace PlayFab
 		PlayerRecord me;
 
 		// Reads the state file under an exclusive lock, runs the call, writes the state back unless it failed.
+		// PLAYFAB_STATE_FILE names the file when several devices (processes) share one title; else each data folder has its own.
 		internal static T Run<T>(string session, Func<Title, T> work)
 		{
-			string path = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab.json");
+			string path = Environment.GetEnvironmentVariable("PLAYFAB_STATE_FILE");
+			if (string.IsNullOrEmpty(path)) path = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab.json");
 			for (int attempt = 0; ; attempt++)
 			{
 				FileStream file;
@@ -140,6 +143,7 @@ namespace PlayFab
 			string ticket = p.PlayFabId + "-" + NewId(12);
 			State.Sessions[ticket] = p.PlayFabId;
 			p.LastLogin = Now;
+			p.Country = LoginCountry();
 			me = p;
 			return ticket;
 		}
@@ -161,6 +165,11 @@ namespace PlayFab
 			p.Inventory.RemoveAll(i => i.Expiration != null && i.Expiration <= Now);
 			return p;
 		}
+
+		// The service locates a login by its address; a login from this machine is placed in the machine's region, or, where
+		// the system names none, in the game's home market.
+		static CountryCode LoginCountry() =>
+			Enum.TryParse(System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName, out CountryCode code) ? code : CountryCode.CN;
 
 		internal int Balance(PlayerRecord p, string code) => p.Currency.TryGetValue(code ?? "", out int balance) ? balance : 0;
 
@@ -232,7 +241,8 @@ namespace PlayFab
 
 		internal PlayerProfileModel Profile(PlayerRecord p) => new PlayerProfileModel
 		{
-			PlayerId = p.PlayFabId, DisplayName = p.DisplayName, AvatarUrl = p.AvatarUrl, Locations = new List<LocationModel>(),
+			PlayerId = p.PlayFabId, DisplayName = p.DisplayName, AvatarUrl = p.AvatarUrl,
+			Locations = p.Country == null ? new List<LocationModel>() : new List<LocationModel> { new LocationModel { CountryCode = p.Country } },
 			Statistics = p.Stats.Select(s => new StatisticModel { Name = s.Key, Value = s.Value }).ToList()
 		};
 
