@@ -272,6 +272,8 @@ public static class Scenes
 		offer.panelButton = Add<Image>("PanelButton", offer.transform).rectTransform;
 		reward.prefabRewardsNode = RewardNode<GameEngineRewardPopupNode>(templates);
 		reward.prefabRewardsNodeCurrency = RewardNode<GameEngineRewardPopupNodeCurrency>(templates);
+		// The count-up's last key: no animation plays here to take the amount up to it.
+		reward.prefabRewardsNodeCurrency.factor = 1f;
 		messages.scrollView = List("ScrollView", messages.transform);
 		messages.scrollRect = messages.scrollView.GetComponent<ScrollRect>();
 		messages.buttonBack = Focusable("buttonBack", messages.transform);
