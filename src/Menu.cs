@@ -80,7 +80,7 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 		timeSinceNotificationCheck = 0f;
 		notificationsAsked = false;
 
-		if (menuHeader != null) { menuHeader.OnMenuOpen(); }
+		if (menuHeader != null) { menuHeader.OnMenuOpen(); menuHeader.UpdateHeader(); }
 	}
 
 	// The main menu logs the player in when it is on screen and the account has not logged in yet
