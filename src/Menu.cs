@@ -179,6 +179,11 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 			return;
 		}
 
+		if (ShowChallengeRequest())
+		{
+			return;
+		}
+
 		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Reward) && ShowReward())
 		{
 			return;
@@ -293,20 +298,30 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 	}
 
 	// An incoming challenge is shown like a notification: on the current menu, when it allows it.
+	// One that came while none could be shown waits in the network manager's list for the next
+	// check. A request the popup refuses (answered with the reason) is dropped.
 	public virtual void OnChallengeRequestReceived(GameEngineChallengeRequest challengeRequest_)
 	{
-		if (menuManager == null || menuManager.menuChallengeRequest == null)
+		ShowChallengeRequest();
+	}
+
+	bool ShowChallengeRequest()
+	{
+		if (menuManager == null || menuManager.menuChallengeRequest == null || !NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Challenge))
 		{
-			return;
+			return false;
 		}
 
-		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Challenge))
+		GameEngineChallengeRequest challengeRequest;
+		while ((challengeRequest = GameEngineSingleton<NetworkManager>.Instance.GetChallengeRequest()) != null)
 		{
-			if (menuManager.menuChallengeRequest.SetChallengeRequest(challengeRequest_))
+			if (menuManager.menuChallengeRequest.SetChallengeRequest(challengeRequest))
 			{
 				menuManager.PushMenu(menuManager.menuChallengeRequest);
+				return true;
 			}
 		}
+		return false;
 	}
 
 	public virtual void OnChallengeRequestAborted(GameEngineChallengeRequest challengeRequest_)

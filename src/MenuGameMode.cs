@@ -156,7 +156,7 @@ public class MenuGameMode : Menu {
 	public void OnStartTutorial(string sceneName) {
 		RemoveCallbacks();
 		
-		GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus(3, "Playing");
+		GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus(ChatRoomm.OnlineStatus.Busy, "Playing");
 		
 		menuManager.StartGame(menuManager.CurrentMenu, sceneName);
 	}

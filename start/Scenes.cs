@@ -427,7 +427,13 @@ public static class Scenes
 		hud.prefabDialog = Template<DialogTutor>(templates);
 		hud.rewardBubblePrefab = Template<RewardBubble>(templates);
 		hud.prefabChatMessage = Template<ChatMessage>(templates);
+		hud.prefabChatMessage.gameObject.AddComponent<Button>();
+		hud.prefabChatMessage.gameObject.AddComponent<GameEngineFocusable>();
 		hud.prefabChatMessageHeader = Template<ChatMessageHeader>(templates);
+		hud.prefabChatMessageHeader.gameObject.AddComponent<GameEngineFocusable>();
+		hud.panelChat = Add<RectTransform>("PanelChat", canvas);
+		hud.scrollViewChat = List("ScrollViewChat", hud.panelChat);
+		hud.scrollRectChat = hud.scrollViewChat.GetComponent<ScrollRect>();
 		hud.menuPrepare = Menu<MenuPrepare>(canvas);
 		hud.menuPause = Menu<MenuPause>(canvas);
 		hud.menuSummary = Menu<MenuSummary>(canvas);

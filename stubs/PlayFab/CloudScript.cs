@@ -238,7 +238,9 @@ namespace PlayFab
 			s.OpenEvent = null;
 			int result = Int(a, "Result");
 			int pot = Math.Max(0, Math.Min(Int(a, "Pot"), result == 2 ? (int)open["Prize"] : result == 1 ? (int)open["Fee"] : 0));
-			t.Add(p, (string)open["Currency"], pot);
+			// A held coin doubler pays a won random (or simulated) match twice.
+			bool doubled = result == 2 && ((string)a["EventReason"] == "Random" || (string)a["EventReason"] == "Simulate") && p.Inventory.Any(i => i.ItemId == "CoinDoubler");
+			t.Add(p, (string)open["Currency"], doubled ? pot * 2 : pot);
 			t.AddStat(p, "XP", Math.Max(0, Math.Min(Int(a, "XP"), (int)open["XP"])));
 			s.LastWinPot = 0;
 			if (result == 2)
