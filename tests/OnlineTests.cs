@@ -19,8 +19,8 @@ public class OnlineTests
 	static PlayerAccount Account { get { return GameEngineSingleton<PlayerAccount>.Instance; } }
 	static NetworkManager Network { get { return GameEngineSingleton<NetworkManager>.Instance; } }
 
-	// The second player: from the main menu into the event's match search, closing what a new
-	// account's first start shows on the way.
+	// The second player's commands: from the main menu to the event's Play (the match search starts
+	// once what a new account's first start shows is closed), its start button, giving up.
 	const string ToMatch = "wait 3\ntap MenuMain.OnPlayClicked\nwait 0.5\ntap OnlineChallenges/MenuButtonGameMode.OnClicked\nwait 0.5\n" +
 		"tap MenuOnlineChallenges.OnNextClicked\nwait 1\ntap MenuOnlineChallenges.OnNextClicked\n";
 	const string Dismiss = "tap MenuRewardPopup.OnActionClicked\ntap MenuNotificationPopup.OnBackClicked\nwait 1.1\n";
