@@ -480,13 +480,15 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 		AddFriendRequest request = new AddFriendRequest();
 		request.FriendPlayFabId = playerMatchString;
 
-		PlayFabClientAPI.AddFriend(request, (AddFriendResult result) =>
+		Action<AddFriendResult> onAdded = (AddFriendResult result) =>
 		{
 			if (_result != null)
 			{
 				_result();
 			}
-		}, (PlayFabError error) =>
+		};
+
+		PlayFabClientAPI.AddFriend(request, onAdded, (PlayFabError error) =>
 		{
 			if (error.Error != PlayFabErrorCode.AccountNotFound)
 			{
@@ -500,13 +502,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 			AddFriendRequest requestByName = new AddFriendRequest();
 			requestByName.FriendTitleDisplayName = playerMatchString;
 
-			PlayFabClientAPI.AddFriend(requestByName, (AddFriendResult result) =>
-			{
-				if (_result != null)
-				{
-					_result();
-				}
-			}, _error);
+			PlayFabClientAPI.AddFriend(requestByName, onAdded, _error);
 		});
 	}
 

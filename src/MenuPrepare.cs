@@ -58,8 +58,7 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 	{
 		base.OnMenuClose();
 
-		CancelInvoke("SendHeartbeat");
-		RemoveListener();
+		StopWaiting();
 	}
 
 	public override void Update()
@@ -121,25 +120,25 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 
 	public void OnNextCharacterClicked()
 	{
-		SwitchSelection(0);
+		SwitchSelection(playerSkater => playerSkater.SwitchToNextAnimatedCharacter());
 	}
 
 	public void OnPrevCharacterClicked()
 	{
-		SwitchSelection(1);
+		SwitchSelection(playerSkater => playerSkater.SwitchToPrevAnimatedCharacter());
 	}
 
 	public void OnNextSkateboardClicked()
 	{
-		SwitchSelection(2);
+		SwitchSelection(playerSkater => playerSkater.SwitchToNextSkateboard());
 	}
 
 	public void OnPrevSkateboardClicked()
 	{
-		SwitchSelection(3);
+		SwitchSelection(playerSkater => playerSkater.SwitchToPrevSkateboard());
 	}
 
-	void SwitchSelection(int which)
+	void SwitchSelection(System.Action<PlayerSkater> switchSelection)
 	{
 		PlayerSkater playerSkater = Global.global.game.localPlayerSkater;
 		if (started || playerSkater == null)
@@ -149,13 +148,7 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 
 		GameEngineSingleton<GameEngineAudio>.Instance.Click();
 
-		switch (which)
-		{
-			case 0: playerSkater.SwitchToNextAnimatedCharacter(); break;
-			case 1: playerSkater.SwitchToPrevAnimatedCharacter(); break;
-			case 2: playerSkater.SwitchToNextSkateboard(); break;
-			default: playerSkater.SwitchToPrevSkateboard(); break;
-		}
+		switchSelection(playerSkater);
 
 		UpdatePanelConfiguration();
 	}
@@ -207,8 +200,11 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 		}
 	}
 
-	void RemoveListener()
+	// The heartbeats stop and the synchronizer's messages are no longer needed.
+	void StopWaiting()
 	{
+		CancelInvoke("SendHeartbeat");
+
 		if (Global.global != null && Global.global.gameSynchronizer != null)
 		{
 			Global.global.gameSynchronizer.listeners.Remove(this);
@@ -231,8 +227,7 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 	// Both players are ready.
 	public void OnStartMatch()
 	{
-		CancelInvoke("SendHeartbeat");
-		RemoveListener();
+		StopWaiting();
 
 		Global.global.playersReady = true;
 		CloseMenu();
@@ -240,8 +235,7 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
 
 	public void OnLeaveGame()
 	{
-		CancelInvoke("SendHeartbeat");
-		RemoveListener();
+		StopWaiting();
 	}
 
 	public bool OnTauntSound(AudioClip clip)
