@@ -246,9 +246,7 @@ public static class Scenes
 		options.prefabDialog = dialog;
 		options.menuGameMode = gameMode;
 		profile.menuLoginZendator = login;
-		profile.panelProfile = Add<PanelProfile>("PanelProfile", profile.transform);
-		profile.panelProfile.rankStatus = Add<RankStatus>("RankStatus", profile.panelProfile.transform);
-		profile.panelProfile.countryFlags = Resources.Load<GameProfile>("GameProfile").countryFlags;
+		profile.panelProfile = Profile(profile.transform);
 		leaderboard.menuProfilePopup = profilePopup;
 		friends.menuLogin = login;
 		friends.menuProfilePopup = profilePopup;
@@ -326,6 +324,15 @@ public static class Scenes
 		PlayerMatchPreviewNode node = Add<PlayerMatchPreviewNode>(name, parent);
 		node.rankStatus = Add<RankStatus>("RankStatus", node.transform);
 		return node;
+	}
+
+	// A player's profile panel: rank and the country flags.
+	static PanelProfile Profile(Transform parent)
+	{
+		PanelProfile panel = Add<PanelProfile>("PanelProfile", parent);
+		panel.rankStatus = Add<RankStatus>("RankStatus", panel.transform);
+		panel.countryFlags = Resources.Load<GameProfile>("GameProfile").countryFlags;
+		return panel;
 	}
 
 	static LeaderboardEntry LeaderboardRow(Transform parent)
@@ -411,9 +418,7 @@ public static class Scenes
 		leaderboard.buttonTournamentDaily = Focusable("buttonTournamentDaily", leaderboard.transform);
 		leaderboard.buttonTournamentWeekly = Focusable("buttonTournamentWeekly", leaderboard.transform);
 		leaderboard.buttonTournamentLeague = Focusable("buttonTournamentLeague", leaderboard.transform);
-		profilePopup.panelProfile = Add<PanelProfile>("PanelProfile", profilePopup.transform);
-		profilePopup.panelProfile.rankStatus = Add<RankStatus>("RankStatus", profilePopup.panelProfile.transform);
-		profilePopup.panelProfile.countryFlags = Resources.Load<GameProfile>("GameProfile").countryFlags;
+		profilePopup.panelProfile = Profile(profilePopup.transform);
 	}
 
 	static void Level()

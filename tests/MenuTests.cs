@@ -14,10 +14,7 @@ public class MenuTests
 	static MenuMain Open()
 	{
 		TestGame.NewDataFolder();
-		EngineHost.Reset();
-		Scenes.Register();
-		SceneManager.LoadScene("Menu");
-		EngineHost.Run(0.1f);
+		TestGame.Boot(0.1f);
 		return (MenuMain)Manager.CurrentMenu;
 	}
 
@@ -256,10 +253,7 @@ public class MenuTests
 		Application.Quit();
 		ForgetQuit();
 
-		EngineHost.Reset();
-		Scenes.Register();
-		SceneManager.LoadScene("Menu");
-		EngineHost.Run(0.1f);
+		TestGame.Boot(0.1f);
 		Assert.True(GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio);
 		Assert.Equal(GameEngineQuality.QualityLevel.Low, GameEngineSingleton<GameEngineQuality>.Instance.GetQualityLevelEnum());
 		options = (MenuOptions)Manager.menuOptions;

@@ -18,12 +18,12 @@ public static class TestGame
 		return folder;
 	}
 
-	// Into the main menu, logged in.
-	public static void Boot()
+	// Into the main menu, logged in (after 3 s; after less, the menu right after the start).
+	public static void Boot(float seconds = 3f)
 	{
 		EngineHost.Reset();
 		Scenes.Register();
 		SceneManager.LoadScene("Menu");
-		EngineHost.Run(3f);
+		EngineHost.Run(seconds);
 	}
 }
