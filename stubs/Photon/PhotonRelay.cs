@@ -192,7 +192,7 @@ internal static class PhotonRelay
 			case "pprops":
 				var target = r?.players.FirstOrDefault(x => x.actor == (int)m["actor"]);
 				if (target == null) break;
-				Merge(target.props, RelayWire.DecTable(m["props"]));
+				PhotonNetwork.Merge(target.props, RelayWire.DecTable(m["props"]));
 				if (m["nick"] != null) target.nick = (string)m["nick"];
 				foreach (var o in r.players.ToList()) Send(o, new JObject { ["ev"] = "pprops", ["actor"] = target.actor, ["props"] = m["props"], ["nick"] = m["nick"] });
 				break;
@@ -223,12 +223,6 @@ internal static class PhotonRelay
 	}
 
 	static void Fail(JObject re, int code, string msg) { re["err"] = code; re["msg"] = msg; }
-
-	static void Merge(Hashtable into, Hashtable changes)
-	{
-		foreach (var kv in changes)
-			if (kv.Value == null) into.Remove(kv.Key); else into[kv.Key] = kv.Value;
-	}
 
 	static JObject PlayerJson(Peer p) => new JObject { ["actor"] = p.actor, ["nick"] = p.nick, ["user"] = p.user, ["props"] = RelayWire.Enc(p.props) };
 

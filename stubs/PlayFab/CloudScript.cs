@@ -52,7 +52,7 @@ namespace PlayFab
 		internal static ExecuteCloudScriptResult Execute(Title t, ExecuteCloudScriptRequest request)
 		{
 			var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = new List<LogStatement>() };
-			var player = t.Me;
+			_ = t.Me;   // signed in
 			if (!functions.TryGetValue(request.FunctionName ?? "", out var function))
 			{
 				result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + request.FunctionName + " was found to execute" };

@@ -89,7 +89,8 @@ namespace UnityEngine
 		}
 
 		static bool IsDelegate(Type t) => typeof(Delegate).IsAssignableFrom(t);
-		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+		// T of a T[] or List<T> (what Unity serializes as a list); else null.
+		internal static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 		static bool PlainClass(Type t) => t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !IsDelegate(t) && !typeof(Object).IsAssignableFrom(t) && t.Namespace?.StartsWith("System") != true;
 		static bool Serializable(Type t)
 		{

@@ -184,7 +184,7 @@ namespace UnityEngine
 					if (tok is JObject ao) Fill(asset, ao); else asset.name = (string)tok;
 					return asset;
 				}
-				var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+				var elem = Cloner.ElementType(type);
 				if (elem != null && tok is JArray ja)
 				{
 					var items = ja.Select(x => Convert(x, elem)).ToList();
