@@ -132,5 +132,6 @@ public class GameEngineAppConfig : GameEngineSingleton<GameEngineAppConfig>
         appConfig.LoadFromString(www.text);
         
         GameEngineSingleton<GameEngineStorage>.Instance.OnAppConfigDownloaded();
+        _appConfigDownloadedEvent?.Invoke();
     }
 }
