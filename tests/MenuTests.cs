@@ -320,6 +320,30 @@ public class MenuTests
 		Assert.Same(current, Manager.CurrentMenu);
 	}
 
+	// With the web servers' folder the app config arrives: the install is marked free and the
+	// newsfeed opens over the main menu; its image opens the feed's link, its close button comes
+	// after the configured delay and closes it until the next show date.
+	[Fact]
+	public void WithTheWebServersTheAppConfigOpensTheNewsfeed()
+	{
+		Environment.SetEnvironmentVariable("WEB_SERVERS_DIR", System.IO.Path.Combine(AppContext.BaseDirectory, "WebServers"));
+		Open();
+		Assert.Equal("FREE", GameEngineSingleton<GameEngineStorage>.Instance.plist.getString("InstallType"));
+		GameEngineNewsfeedMenu newsfeed = UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>();
+		newsfeed.OnImageClicked();
+		Assert.Contains("market://details?id=com.example.game", EngineHost.OpenedUrls);
+		EngineHost.Run(1.5f);
+		Assert.False(newsfeed.buttonCloseButton.interactable);
+		EngineHost.Run(1.6f);
+		Assert.True(newsfeed.buttonCloseButton.interactable && newsfeed.canvasGroupCloseButton.alpha == 1f);
+
+		newsfeed.OnCloseClicked();
+		EngineHost.Run(0.6f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
+		Assert.True(GameEngineSingleton<GameEngineStorage>.Instance.plist.getDate("NewsfeedNextShownDate", DateTime.MinValue) > DateTime.Now.AddMinutes(59));
+		Environment.SetEnvironmentVariable("WEB_SERVERS_DIR", null);
+	}
+
 	// A release build: no autoplay button, and autoplay does not start.
 	[Fact]
 	public void AutoplayIsOffInAReleaseBuild()
