@@ -49,7 +49,7 @@ namespace Rewired
 
 		public sealed class ControllerHelper
 		{
-			public int joystickCount => 0;
+			public int joystickCount => ReInput.controllers.joystickCount;
 			public MapHelper maps { get; } = new MapHelper();
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Rewired (input manager): ReInput with its players and controllers; no device is ever connected.
+// Stand-in for Rewired (input manager): ReInput with its players and controllers; a joystick is connected when the host plugs one in.
 using System;
 using System.Collections.Generic;
 
@@ -28,8 +28,17 @@ namespace Rewired
 
 		public sealed class ControllerHelper
 		{
-			public int joystickCount => 0;
-			public string[] GetJoystickNames() => new string[0];
+			readonly List<string> joysticks = new List<string>();
+			public int joystickCount => joysticks.Count;
+			public string[] GetJoystickNames() => joysticks.ToArray();
+
+			// Host side: a joystick plugged in or out.
+			public void SetJoystick(string name, bool connected)
+			{
+				if (joysticks.Contains(name) == connected) return;
+				if (connected) joysticks.Add(name); else joysticks.Remove(name);
+				(connected ? ControllerConnectedEvent : ControllerDisconnectedEvent)?.Invoke(new ControllerStatusChangedEventArgs());
+			}
 		}
 	}
 }

@@ -106,6 +106,8 @@ namespace UnityEngine
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
 			var t = v.GetType();
 			if (t.IsValueType || v is string) return v;
+			// A UnityEvent's listeners on an object's method (what the inspector wires) go to the copy's counterpart.
+			if (v is List<Delegate> calls) return calls.Where(d => d.Target is Object).Select(d => Delegate.CreateDelegate(d.GetType(), CopyValue(d.Target, map, depth, engineSide), d.Method)).ToList();
 			if (v is Delegate || (ElementType(t) != null && IsDelegate(ElementType(t)))) return Skip;
 			if (depth > 10) return null;
 			if (v is Array arr)

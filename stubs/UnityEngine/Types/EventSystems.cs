@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (UIBehaviour, EventSystem selection, event data, handlers, ExecuteEvents).
+// Stand-in for the Unity engine: UnityEngine.EventSystems (UIBehaviour, EventSystem selection and input module, event data, handlers, ExecuteEvents).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -52,6 +52,15 @@ namespace UnityEngine.EventSystems
 
 		protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
 		protected override void OnDisable() { systems.Remove(this); }
+
+		// The standard input module's part: the arrow keys move the selection along the selectables' navigation, Return submits to it.
+		protected virtual void Update()
+		{
+			if (current != this || selected == null || !sendNavigationEvents) return;
+			var dir = Input.GetKeyDown(KeyCode.LeftArrow) ? MoveDirection.Left : Input.GetKeyDown(KeyCode.UpArrow) ? MoveDirection.Up : Input.GetKeyDown(KeyCode.RightArrow) ? MoveDirection.Right : Input.GetKeyDown(KeyCode.DownArrow) ? MoveDirection.Down : MoveDirection.None;
+			if (dir != MoveDirection.None) ExecuteEvents.Execute(selected, new AxisEventData(this) { moveDir = dir }, ExecuteEvents.moveHandler);
+			if (Input.GetKeyDown(KeyCode.Return)) ExecuteEvents.Execute(selected, new BaseEventData(this), ExecuteEvents.submitHandler);
+		}
 	}
 
 	public class BaseEventData
