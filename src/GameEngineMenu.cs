@@ -201,9 +201,11 @@ public class GameEngineMenu : MonoBehaviour
 	// = Navigation ===========================================================
 	// =================================================================================
 
+	// The focus leaves this menu, so that the manager's Update gives it to the menu pushed on top.
 	public void DisableNavigation()
 	{
 		selectedBeforePush = GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject;
+		GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject = null;
 		navigationJustEnabled = false;
 	}
 
