@@ -9,7 +9,6 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Rewired.ReInput.actionNames[(int)Defs.GameEngineInputActionID.UICancel] = "UICancel";
 		Scenes.Register();
 		SceneManager.LoadScene("Menu");
 		EngineHost.Frame();

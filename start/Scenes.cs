@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -10,6 +12,7 @@ public static class Scenes
 {
 	public static void Register()
 	{
+		Rewired.ReInput.actionNames[(int)Defs.GameEngineInputActionID.UICancel] = "UICancel";
 		EngineHost.RegisterScene("Menu", Menu);
 		foreach (LevelDefinition level in Resources.Load<GameProfile>("GameProfile").levelDefinitions)
 		{
@@ -65,8 +68,8 @@ public static class Scenes
 	// A mode card of the mode menu, opening its menu or starting its mode.
 	static T Card<T>(string name, MenuGameMode gameMode, Menu menu) where T : MenuButtonGameMode
 	{
-		T card = Add<T>(name, gameMode.transform);
-		card.gameObject.AddComponent<Button>();
+		T card = Focusable(name, gameMode.transform).gameObject.AddComponent<T>();
+		card.GetComponent<Button>().onClick.AddListener(card.OnClicked);
 		card.menuGameMode = gameMode;
 		card.menu = menu;
 		return card;
@@ -129,7 +132,7 @@ public static class Scenes
 	{
 		Transform canvas = Canvas("Canvas");
 		Transform templates = Templates(canvas);
-		Dialog dialog = Template<Dialog>(templates);
+		Dialog dialog = DialogTemplate<Dialog>(templates);
 
 		MenuManager manager = Add<MenuManager>("MenuManager", canvas);
 		manager.isMainMenu = true;
@@ -200,6 +203,11 @@ public static class Scenes
 		main.menuGameMode = gameMode;
 		main.background = Add<Background>("Background", canvas);
 		main.backToMenus = new Menu[] { gameMode, freeRide, online, matchResult };
+		main.buttonPlay = Focusable("buttonPlay", main.transform, main.OnPlayClicked);
+		main.buttonAutoPlay = Focusable("buttonAutoPlay", main.transform, main.OnAutoPlayClicked);
+		main.buttonMoreGames = Focusable("buttonMoreGames", main.transform, main.OnMoreGamesClicked);
+		main.buttonSettings = Focusable("buttonSettings", main.transform, main.OnSettingsClicked);
+		Navigable(main, main.buttonPlay, main.buttonAutoPlay, main.buttonMoreGames, main.buttonSettings);
 
 		gameMode.menuMain = main;
 		MenuButtonGameModeTutorial tutorial = Card<MenuButtonGameModeTutorial>("Tutorial", gameMode, null);
@@ -208,6 +216,7 @@ public static class Scenes
 		MenuButtonGameMode onlineCard = Card<MenuButtonGameMode>("OnlineChallenges", gameMode, online);
 		onlineCard.requiresLogin = true;
 		gameMode.menuButtonGameModes = new MenuButtonGameMode[] { tutorial, freeRideCard, onlineCard, Card<MenuButtonGameModeFreeCoins>("FreeCoins", gameMode, null) };
+		Navigable(gameMode, gameMode.menuButtonGameModes.Select(card => card.GetComponent<Selectable>()).ToArray());
 		gameMode.rewardPlayedTutorial = header.rewardPlayedTutorial;
 		gameMode.rewardOpenedRewardsMenu = Item("RewardOpenedRewardsMenu");
 		gameMode.labelFreeCoins = Add<GameEnginePlayerAccountCurrencyLabelRepresentation>("LabelFreeCoins", gameMode.transform);
@@ -218,6 +227,8 @@ public static class Scenes
 		freeRide.menuMain = main;
 		freeRide.menuItems = shop;
 		freeRide.prefabDialog = dialog;
+		freeRide.buttonNext = Focusable("buttonNext", freeRide.transform, freeRide.OnNextClicked);
+		Navigable(freeRide, freeRide.buttonNext);
 		online.menuGameModeSelect = gameMode;
 		online.menuMain = main;
 		online.menuItems = shop;
@@ -274,10 +285,11 @@ public static class Scenes
 		reward.prefabRewardsNodeCurrency.factor = 1f;
 		messages.scrollView = List("ScrollView", messages.transform);
 		messages.scrollRect = messages.scrollView.GetComponent<ScrollRect>();
-		messages.buttonBack = Focusable("buttonBack", messages.transform);
+		messages.buttonBack = Focusable("buttonBack", messages.transform, messages.OnBackClicked);
+		messages.initialSelectedGameObject = messages.buttonBack.gameObject;
 		messages.prefabNewsEntry = Template<NewsEntry>(templates);
-		messages.prefabNewsEntry.gameObject.AddComponent<Button>();
-		messages.prefabNewsEntry.gameObject.AddComponent<GameEngineFocusable>();
+		messages.prefabNewsEntry.gameObject.AddComponent<Button>().onClick.AddListener(messages.prefabNewsEntry.OnClicked);
+		messages.prefabNewsEntry.gameObject.AddComponent<GameEngineFocusable>().overideStandardNavigation = true;
 		notification.images = new List<MenuTitleNewsImages>();
 		notification.sounds = new List<MenuTitleNewsSounds>();
 		// The more games menu clones the first entry of its list once per game.
@@ -290,6 +302,24 @@ public static class Scenes
 		challenge.menuProfilePopup = profilePopup;
 		challenge.rankStatus = Add<RankStatus>("RankStatus", challenge.transform);
 		Online(templates, header, online, match, matchResult, friends, leaderboard, profilePopup);
+		Back(main, main.OnAskQuit);
+		Back(gameMode, gameMode.OnBackClicked);
+		Back(freeRide, freeRide.OnBackClicked);
+		Back(online, online.OnBackClicked);
+		Back(match, match.OnBackClicked);
+		Back(matchResult, matchResult.OnBackClicked);
+		Back(shop, shop.OnBackClicked);
+		Back(options, options.OnBackClicked);
+		Back(profile, profile.OnBackClicked);
+		Back(profilePopup, profilePopup.OnBackClicked);
+		Back(leaderboard, leaderboard.OnBackClicked);
+		Back(friends, friends.OnBackClicked);
+		Back(wheel, wheel.OnBackClicked);
+		Back(messages, messages.OnBackClicked);
+		Back(notification, notification.OnBackClicked);
+		Back(offer, offer.OnBackClicked);
+		Back(login, login.OnBackClicked);
+		Back(moreGames, moreGames.OnCloseClicked);
 		header.gameObject.SetActive(true);
 	}
 
@@ -304,13 +334,52 @@ public static class Scenes
 		return view;
 	}
 
-	// A button that gamepad navigation links to its neighbours.
-	static Button Focusable(string name, Transform parent)
+	// A button that gamepad navigation links to its neighbours, pressing its handler.
+	static Button Focusable(string name, Transform parent, UnityAction onClick = null)
 	{
 		Button button = Add<Button>(name, parent);
 		button.gameObject.AddComponent<Image>();
-		button.gameObject.AddComponent<GameEngineFocusable>();
+		button.gameObject.AddComponent<GameEngineFocusable>().overideStandardNavigation = true;
+		button.onClick.AddListener(onClick);
 		return button;
+	}
+
+	// Focusables a joypad goes through in this order, either way; the first that is shown has the
+	// focus when the menu opens.
+	static void Navigable(GameEngineMenu menu, params Selectable[] selectables)
+	{
+		for (int i = 0; i < selectables.Length; i++)
+		{
+			GameEngineFocusable focusable = selectables[i].GetComponent<GameEngineFocusable>();
+			focusable.up = focusable.left = selectables.Take(i).Reverse().ToArray();
+			focusable.down = focusable.right = selectables.Skip(i + 1).ToArray();
+		}
+		menu.initialSelectedGameObject = selectables[0].gameObject;
+		menu.initialSelectables = selectables.ToList();
+	}
+
+	// The key handler on a menu (or its back button) with a back or close action: the cancel action,
+	// and with it the phone's back key, calls that action.
+	static void Back(Component owner, UnityAction onBack)
+	{
+		GameEngineKeyHandler handler = owner.gameObject.AddComponent<GameEngineKeyHandler>();
+		handler.onlyIfSelected = false;
+		handler.actionIDs = new[] { Defs.GameEngineInputActionID.UICancel };
+		handler.onKeyDown = new UnityEvent();
+		handler.onKeyDown.AddListener(onBack);
+	}
+
+	// A dialog's template: its left and right buttons, and back closes it.
+	static T DialogTemplate<T>(Transform templates) where T : Dialog
+	{
+		T dialog = Template<T>(templates);
+		Button left = Focusable("panelButtonLeft", dialog.transform, dialog.OnLeftButtonClicked);
+		Button right = Focusable("panelButtonRight", dialog.transform, dialog.OnRightButtonClicked);
+		dialog.panelButtonLeft = left.gameObject;
+		dialog.panelButtonRight = right.gameObject;
+		Navigable(dialog, left, right);
+		Back(dialog, dialog.OnCloseClicked);
+		return dialog;
 	}
 
 	static GameEnginePlayerAccountCurrencyLabelRepresentation Currency(string name, Transform parent)
@@ -407,17 +476,19 @@ public static class Scenes
 		matchResult.previewOther = Preview("PreviewOther", matchResult.transform);
 		matchResult.coinMoverOwn = Add<CoinMover>("CoinMoverOwn", matchResult.transform);
 		matchResult.coinMoverOther = Add<CoinMover>("CoinMoverOther", matchResult.transform);
-		matchResult.prefabDialog = Template<DialogTextAndImage>(templates);
+		matchResult.prefabDialog = DialogTemplate<DialogTextAndImage>(templates);
 
 		friends.scrollView = List("ScrollView", friends.transform);
 		friends.scrollRect = friends.scrollView.GetComponent<ScrollRect>();
-		friends.buttonBack = Focusable("buttonBack", friends.transform);
-		friends.buttonAdd = Focusable("buttonAdd", friends.transform);
+		friends.buttonBack = Focusable("buttonBack", friends.transform, friends.OnBackClicked);
+		friends.buttonAdd = Focusable("buttonAdd", friends.transform, friends.OnAddNewFriend);
+		friends.initialSelectedGameObject = friends.buttonBack.gameObject;
 		leaderboard.panelLeaderboard = Leaderboard(leaderboard.transform, templates, profilePopup);
-		leaderboard.buttonBack = Focusable("buttonBack", leaderboard.transform);
-		leaderboard.buttonTournamentDaily = Focusable("buttonTournamentDaily", leaderboard.transform);
-		leaderboard.buttonTournamentWeekly = Focusable("buttonTournamentWeekly", leaderboard.transform);
-		leaderboard.buttonTournamentLeague = Focusable("buttonTournamentLeague", leaderboard.transform);
+		leaderboard.buttonBack = Focusable("buttonBack", leaderboard.transform, leaderboard.OnBackClicked);
+		leaderboard.buttonTournamentDaily = Focusable("buttonTournamentDaily", leaderboard.transform, leaderboard.OnDailyTournamentClicked);
+		leaderboard.buttonTournamentWeekly = Focusable("buttonTournamentWeekly", leaderboard.transform, leaderboard.OnWeeklyTournamentClicked);
+		leaderboard.buttonTournamentLeague = Focusable("buttonTournamentLeague", leaderboard.transform, leaderboard.OnLeagueTournamentClicked);
+		leaderboard.initialSelectedGameObject = leaderboard.buttonBack.gameObject;
 		profilePopup.panelProfile = Profile(profilePopup.transform);
 	}
 
@@ -429,7 +500,7 @@ public static class Scenes
 		Global global = new GameObject("Global").AddComponent<Global>();
 		GameEngineMenuManager manager = Add<GameEngineMenuManager>("MenuManager", canvas);
 		HUD hud = canvas.gameObject.AddComponent<HUD>();
-		hud.prefabDialog = Template<DialogTutor>(templates);
+		hud.prefabDialog = DialogTemplate<DialogTutor>(templates);
 		hud.rewardBubblePrefab = Template<RewardBubble>(templates);
 		hud.prefabChatMessage = Template<ChatMessage>(templates);
 		hud.prefabChatMessage.gameObject.AddComponent<Button>();
@@ -439,12 +510,28 @@ public static class Scenes
 		hud.panelChat = Add<RectTransform>("PanelChat", canvas);
 		hud.scrollViewChat = List("ScrollViewChat", hud.panelChat);
 		hud.scrollRectChat = hud.scrollViewChat.GetComponent<ScrollRect>();
-		hud.menuPrepare = Menu<MenuPrepare>(canvas);
-		hud.menuPause = Menu<MenuPause>(canvas);
-		hud.menuSummary = Menu<MenuSummary>(canvas);
-		hud.menuSummaryMultiplayer = Menu<MenuSummaryMultiplayer>(canvas);
+		MenuPrepare prepare = hud.menuPrepare = Menu<MenuPrepare>(canvas);
+		MenuPause pause = hud.menuPause = Menu<MenuPause>(canvas);
+		MenuSummary summary = hud.menuSummary = Menu<MenuSummary>(canvas);
+		MenuSummaryMultiplayer summaryMultiplayer = hud.menuSummaryMultiplayer = Menu<MenuSummaryMultiplayer>(canvas);
 		hud.menuRecord = Menu<MenuRecord>(canvas);
 		hud.menuPlayerProfilePopup = Menu<MenuPlayerProfilePopup>(canvas);
+		prepare.buttonStart = Focusable("buttonStart", prepare.transform, prepare.OnStartClicked);
+		Navigable(prepare, prepare.buttonStart);
+		pause.buttonResume = Focusable("buttonResume", pause.transform, pause.OnResumeClicked);
+		pause.buttonBack = Focusable("buttonBack", pause.transform, pause.OnBackToMenuClicked);
+		Navigable(pause, pause.buttonResume, pause.buttonBack);
+		summary.buttonBack = Focusable("buttonBack", summary.transform, summary.OnBackToMenuClicked);
+		summary.buttonRestart = Focusable("buttonRestart", summary.transform, summary.OnRestartClicked);
+		Navigable(summary, summary.buttonBack, summary.buttonRestart);
+		summaryMultiplayer.buttonBack = Focusable("buttonBack", summaryMultiplayer.transform, summaryMultiplayer.OnBackToMenuClicked);
+		Navigable(summaryMultiplayer, summaryMultiplayer.buttonBack);
+		Back(pause, pause.OnResumeClicked);
+		Back(summary, summary.OnBackToMenuClicked);
+		// Hidden for the first seconds, as the button is.
+		Back(summaryMultiplayer.buttonBack, summaryMultiplayer.OnBackToMenuClicked);
+		Back(hud.menuRecord, hud.menuRecord.OnBackClicked);
+		Back(hud.menuPlayerProfilePopup, hud.menuPlayerProfilePopup.OnBackClicked);
 		hud.playerInfoLeft = Info("PlayerInfoLeft", canvas);
 		hud.playerInfoRight = Info("PlayerInfoRight", canvas);
 
