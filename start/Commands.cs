@@ -6,9 +6,11 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// The typed commands: wait, tap, type, axis, press, release, show, quit. Each echoes what it did.
+// The typed commands: wait, tap, type, axis, press, release, back, move, submit, show, quit. Each
+// echoes what it did.
 public class Commands
 {
 	readonly TextWriter output;
@@ -33,8 +35,11 @@ public class Commands
 			case "tap": Tap(arg, rest); break;
 			case "type": Type(arg, rest ?? ""); break;
 			case "axis": Axis(line.Trim().Substring(4).Trim()); break;
-			case "press": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, true); output.WriteLine("pressed " + arg); break;
-			case "release": Rewired.ReInput.players.GetPlayer(0).SetButton(arg, false); output.WriteLine("released " + arg); break;
+			case "press": Press(arg, true); output.WriteLine("pressed " + arg); break;
+			case "release": Press(arg, false); output.WriteLine("released " + arg); break;
+			case "back": Joypad("back", "Escape", "UICancel"); break;
+			case "move": Joypad("moved " + arg, arg + "Arrow"); break;
+			case "submit": Joypad("submitted", "Return"); break;
 			case "show": output.Write(Show()); break;
 			case "quit": Application.Quit(); EngineHost.Frame(); output.WriteLine("quit"); break;
 			default: output.WriteLine("unknown command: " + words[0]); break;
@@ -49,6 +54,36 @@ public class Commands
 		float value = Number(space < 0 ? null : nameAndValue.Substring(space + 1));
 		Rewired.ReInput.players.GetPlayer(0).SetAxis(name, value);
 		output.WriteLine("axis " + name + " = " + value.ToString(CultureInfo.InvariantCulture));
+	}
+
+	// A key by its name (Escape: the phone's back key), else a button of the input manager.
+	static void Press(string name, bool down)
+	{
+		KeyCode key;
+		if (Enum.TryParse(name, true, out key))
+		{
+			EngineHost.SetKey(key, down);
+		}
+		else
+		{
+			Rewired.ReInput.players.GetPlayer(0).SetButton(name, down);
+		}
+	}
+
+	// A joypad's button pushed for a frame: the keys and actions it gives. The joypad is plugged in
+	// from its first push on.
+	void Joypad(string done, params string[] names)
+	{
+		Rewired.ReInput.controllers.SetJoystick("Joypad", true);
+		foreach (bool down in new[] { true, false })
+		{
+			foreach (string name in names)
+			{
+				Press(name, down);
+			}
+			EngineHost.Frame();
+		}
+		output.WriteLine(done);
 	}
 
 	static float Number(string text)
@@ -79,16 +114,17 @@ public class Commands
 	}
 
 	// The active instance of a component named by its type (or "Object/Type": on the object of that
-	// name): the one on the open menu first.
+	// name, "Object#n/Type": on the n-th of them): the one on the open menu first.
 	static Component Find(string typeName)
 	{
 		int slash = typeName.LastIndexOf('/');
-		string objectName = slash < 0 ? null : typeName.Substring(0, slash);
+		string[] objectName = slash < 0 ? null : typeName.Substring(0, slash).Split('#');
+		int n = objectName != null && objectName.Length > 1 ? (int)Number(objectName[1]) : 1;
 		typeName = typeName.Substring(slash + 1);
-		Component[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName && (objectName == null || c.name == objectName)).ToArray<Component>();
+		Component[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName && (objectName == null || c.name == objectName[0])).ToArray<Component>();
 		GameEngineMenuManager manager = GameEngineMenuManager.menuManager;
-		Component inMenu = manager != null && manager.CurrentMenu != null ? found.FirstOrDefault(c => c.transform.IsChildOf(manager.CurrentMenu.transform)) : null;
-		return inMenu ?? found.LastOrDefault();
+		Component[] inMenu = manager != null && manager.CurrentMenu != null ? found.Where(c => c.transform.IsChildOf(manager.CurrentMenu.transform)).ToArray() : new Component[0];
+		return (inMenu.Length > 0 ? inMenu : Enumerable.Reverse(found)).ElementAtOrDefault(n - 1);
 	}
 
 	void Tap(string target, string arg)
@@ -146,12 +182,20 @@ public class Commands
 		output.WriteLine("typed " + target + " " + text);
 	}
 
-	// The open menu, then the texts that are active on the open menus, the header and the HUD.
+	// The open menu and the focused control, then the texts that are active on the open menus, the
+	// header and the HUD.
 	public static string Show()
 	{
 		StringBuilder text = new StringBuilder();
 		GameEngineMenuManager manager = GameEngineMenuManager.menuManager;
 		text.AppendLine("menu: " + (manager != null && manager.CurrentMenu != null ? manager.CurrentMenu.name : "none"));
+		GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+		Selectable focus = selected != null ? selected.GetComponent<Selectable>() : null;
+		if (focus != null && focus.IsActive())
+		{
+			GameEngineMenu owner = focus.GetComponentInParent<GameEngineMenu>();
+			text.AppendLine("  focus: " + (owner != null ? owner.name : focus.transform.root.name) + "/" + focus.name);
+		}
 		foreach (Component owner in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => (c is GameEngineMenu && ((GameEngineMenu)c).IsOpen) || c is MenuHeader || c is HUD))
 		{
 			foreach (Text label in owner.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
