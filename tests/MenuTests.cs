@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -318,6 +319,29 @@ public class MenuTests
 		Assert.False(GameEngineSingleton<GameEngineNewsfeed>.Instance.isShowing);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
 		Assert.Same(current, Manager.CurrentMenu);
+	}
+
+	// From the start: back asks to quit and closes the question; a joypad's down and submit open
+	// the menu of the focused button, back returns; tap picks the second of the messages.
+	[Fact]
+	public void BackKeyJoypadAndTapGoThroughTheMenus()
+	{
+		MenuMain main = LoggedIn();
+		Commands commands = new Commands(TextWriter.Null);
+		commands.Run("back");
+		Assert.Equal("你想退出小兵滑轮酷跑?", OpenDialog().labelTitle.text);
+		commands.Run("back");
+		Assert.Same(main, Manager.CurrentMenu);
+		commands.Run("move down");
+		Assert.Contains("focus: MenuMain/buttonMoreGames", Commands.Show());
+		commands.Run("submit");
+		Assert.Same(main.menuMoreGames, Manager.CurrentMenu);
+		commands.Run("back");
+		Assert.Same(main, Manager.CurrentMenu);
+
+		commands.Run("tap MenuHeader.OnMessageClicked");
+		commands.Run("tap NewsEntry(Clone)#2/NewsEntry.OnClicked");
+		Assert.Equal("新赛季开始了!", Manager.menuNotificationPopup.labelDescription.text);
 	}
 
 	// A release build: no autoplay button, and autoplay does not start.

@@ -7,7 +7,8 @@ using Xunit;
 // The engine is one per process: the tests run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Boots the game as the start does, on a data folder of its own (a device of its own).
+// Boots the game as the start does, on a data folder of its own (a device of its own, with no
+// joypad plugged in).
 public static class TestGame
 {
 	public static string NewDataFolder()
@@ -21,6 +22,7 @@ public static class TestGame
 	// Into the main menu, logged in (after 3 s; after less, the menu right after the start).
 	public static void Boot(float seconds = 3f)
 	{
+		Rewired.ReInput.controllers.SetJoystick("Joypad", false);
 		EngineHost.Reset();
 		Scenes.Register();
 		SceneManager.LoadScene("Menu");
