@@ -153,6 +153,10 @@ public class Skateboard : MonoBehaviour {
 			}
 			switchedSkateboardIndex = startSkateboardIndex;
 			CreateMesh (startSkateboardIndex);
+
+			if (Global.global.hud.menuPrepare.IsOpen) {
+				Global.global.hud.menuPrepare.UpdatePanelConfiguration ();
+			}
 		}
 	}
 

@@ -20,10 +20,14 @@ public class LevelTests
 		get { return Global.global.game; }
 	}
 
-	// Main menu, Play, a mode card by its object name. The sticks start at rest.
-	static void TapModeCard(string card)
+	// Main menu, Play, a mode card by its object name, on a new device or started again on the
+	// same one. The sticks start at rest.
+	static void TapModeCard(string card, bool sameDevice = false)
 	{
-		TestGame.NewDataFolder();
+		if (!sameDevice)
+		{
+			TestGame.NewDataFolder();
+		}
 		TestGame.Boot();
 		foreach (string axis in new[] { "Move Horizontal", "Move Vertical", "Trick Horizontal", "Trick Vertical" })
 		{
@@ -36,9 +40,9 @@ public class LevelTests
 	}
 
 	// Into the free-ride level, where the prepare menu waits for the start button.
-	static MenuPrepare StartFreeRide()
+	static MenuPrepare StartFreeRide(bool sameDevice = false)
 	{
-		TapModeCard("FreeRide");
+		TapModeCard("FreeRide", sameDevice);
 		((MenuGameModeFreeRide)CurrentMenu).OnNextClicked();
 		EngineHost.Run(2f);
 		Assert.True(CurrentMenu is MenuPrepare && CurrentMenu.IsOpen);
@@ -164,6 +168,10 @@ public class LevelTests
 		prepare.OnStartClicked();
 		EngineHost.Run(0.5f);
 		Assert.Equal("Street board", Game.skateboard.currentBoard.itemName);
+
+		// Stored as the quit stores it and started again, the prepare menu names the stored board.
+		GameEngineSingleton<GameEngineStorage>.Instance.Save();
+		Assert.Equal("Street board", StartFreeRide(true).labelSkateboardLocal.text);
 	}
 
 	[Fact]
