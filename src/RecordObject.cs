@@ -82,24 +82,6 @@ public class RecordObject
 		if (visible != null) visible[frame] = IsVisible();
 	}
 
-	public void Play(int frame)
-	{
-		if (target == null)
-		{
-			return;
-		}
-
-		if (positions != null) target.localPosition = positions[frame];
-		if (rotations != null) target.localRotation = rotations[frame];
-		if (scales != null) target.localScale = scales[frame];
-		if (headings != null)
-		{
-			Vector3 euler = target.rotation.eulerAngles;
-			target.rotation = Quaternion.Euler(euler.x, headings[frame], euler.z);
-		}
-		if (visible != null) SetVisible(visible[frame]);
-	}
-
 	public void Save()
 	{
 		if (target == null)

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Replay recorder on the scene object "Recorder". While the game records, every frame of the
-/// registered transforms and every recordable sound is kept in a ring of maxFrames frames; a
-/// playback then shows the kept frames from the oldest on. SaveObjects before and RestoreObjects
-/// after a playback keep the live scene as it was.
+/// registered transforms and every recordable sound is kept in a ring of maxFrames frames.
+/// SaveObjects before and RestoreObjects after a playback keep the live scene as it was.
 /// </summary>
 public class Recorder : MonoBehaviour
 {
@@ -22,17 +21,6 @@ public class Recorder : MonoBehaviour
 	private List<RecordObject> recordObjects = new List<RecordObject>();
 	private List<RecordAudio> recordAudios = new List<RecordAudio>();
 	private int recordedFrames = 0;		// frames recorded so far, the current one not counted
-
-	/// <summary>
-	/// Number of frames a playback can show (PlayFrame 0 .. frameCount - 1).
-	/// </summary>
-	public int frameCount
-	{
-		get
-		{
-			return Mathf.Min(recordedFrames, maxFrames);
-		}
-	}
 
 	public void AddObject(Transform target, RecordObject.RecordFlags flags)
 	{
@@ -53,7 +41,7 @@ public class Recorder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sounds are kept only while the game records; they play again with their frame.
+	/// Sounds are kept only while the game records.
 	/// </summary>
 	public void RecordAudioClip(AudioClip clip, float volume)
 	{
@@ -86,31 +74,6 @@ public class Recorder : MonoBehaviour
 		// Sounds older than the oldest kept frame are dropped.
 		int oldest = recordedFrames - maxFrames;
 		recordAudios.RemoveAll(a => a.frame < oldest);
-	}
-
-	/// <summary>
-	/// Shows a kept frame (index 0 is the oldest) and plays the sounds recorded with it.
-	/// </summary>
-	public void PlayFrame(int index)
-	{
-		if (frameCount == 0)
-		{
-			return;
-		}
-
-		int frame = recordedFrames - frameCount + Mathf.Clamp(index, 0, frameCount - 1);
-		foreach (RecordObject recordObject in recordObjects)
-		{
-			recordObject.Play(frame % maxFrames);
-		}
-
-		foreach (RecordAudio recordAudio in recordAudios)
-		{
-			if (recordAudio.frame == frame)
-			{
-				AudioSource.PlayClipAtPoint(recordAudio.clip, Vector3.zero, recordAudio.volume);
-			}
-		}
 	}
 
 	public void SaveObjects()
