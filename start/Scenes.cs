@@ -525,7 +525,7 @@ public static class Scenes
 	}
 
 	// A trigger box of the level, which the board tells by its material's name.
-	static void Trigger(string material, Transform parent, Vector3 position, Vector3 size)
+	public static BoxCollider Trigger(string material, Transform parent, Vector3 position, Vector3 size)
 	{
 		BoxCollider box = new GameObject(material).AddComponent<BoxCollider>();
 		box.transform.SetParent(parent, false);
@@ -533,5 +533,6 @@ public static class Scenes
 		box.size = size;
 		box.isTrigger = true;
 		box.sharedMaterial = new PhysicMaterial(material);
+		return box;
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The level as a player uses it: from the main menu's mode cards into the free-ride level or the
@@ -99,10 +100,32 @@ public class LevelTests
 		Assert.True(Game.skater.isSkating && Game.skater.faint == 0);
 	}
 
+	// The pieces of steps 2 to 4 that the blank level lacks, placed as it loads: blank colliders
+	// of the names the board reads, the jump's take-off zone and goal, and a rail beside the lane.
+	static void PlaceTutorialPieces(Scene scene, LoadSceneMode mode)
+	{
+		SceneManager.sceneLoaded -= PlaceTutorialPieces;
+		foreach (string step in new[] { "Step2", "Step3" })
+		{
+			Scenes.Trigger("TutorialTrigger2", GameObject.Find(step).transform, new Vector3(23f, 1f, 0f), new Vector3(6f, 4f, 10f));
+			Scenes.Trigger("TutorialTrigger3", GameObject.Find(step).transform, new Vector3(40f, 1f, 0f), new Vector3(10f, 4f, 10f));
+		}
+		BoxCollider rail = Scenes.Trigger("Rail", GameObject.Find("Step4").transform, new Vector3(40f, 0.15f, 1f), new Vector3(40f, 0.3f, 0.1f));
+		rail.isTrigger = false;
+		rail.gameObject.AddComponent<RailController>();
+		foreach (float x in new[] { -20f, 20f })
+		{
+			Transform point = new GameObject("RailPoint").AddComponent<RailPoint>().transform;
+			point.SetParent(rail.transform, false);
+			point.localPosition = new Vector3(x, 0.15f, 0f);
+		}
+	}
+
 	[Fact]
 	public void TutorialShowsItsStepsAndGoesBackToTheModeMenu()
 	{
 		TapModeCard("Tutorial");
+		SceneManager.sceneLoaded += PlaceTutorialPieces;
 		EngineHost.Run(2f);
 		((MenuPrepare)CurrentMenu).OnStartClicked();
 		EngineHost.Run(2f);
@@ -115,6 +138,19 @@ public class LevelTests
 		Ride("Move Horizontal", 1f, 5f);
 		dialog = (DialogTutor)CurrentMenu;
 		Assert.Equal("如何跳", dialog.labelHeader.text);
+
+		// Steps 2 to 4, each from the start: ride 2 s to the take-off zone and push the trick stick
+		// up, for an ollie (2), held on into the kickflip (3), an ollie onto the rail to grind (4).
+		string[] next = { "如何做技巧", "研磨技巧", "半管" };
+		for (int i = 0; i < next.Length; i++)
+		{
+			dialog.OnRightButtonClicked();
+			EngineHost.Run(2f);
+			Ride("Trick Vertical", 1f, i == 1 ? 0.7f : 0.1f);
+			Ride("Trick Vertical", 0f, 5f);
+			dialog = Assert.IsType<DialogTutor>(CurrentMenu);
+			Assert.Equal(next[i], dialog.labelHeader.text);
+		}
 
 		dialog.OnLeftButtonClicked();
 		EngineHost.Run(1f);

@@ -87,8 +87,8 @@ public class RulesTests
 		Assert.Equal(0, jump("Nosegrab", true));
 	}
 
-	// A grind earns the grind trick's points twice a second, falling off after 0.75 s on the rail
-	// so that a long grind earns no more.
+	// A grind earns the grind trick's points twice a second, so that about a second on a rail
+	// passes the tutorial's 300, falling off after 0.75 s to 21.5% on a long rail.
 	[Fact]
 	public void AGrindsPointsFallOffOnALongRail()
 	{
@@ -98,11 +98,12 @@ public class RulesTests
 			for (int i = 0; i < frames; i++) { Game.GrindTextUpdate(); }
 			return Shown("GRIND").points;
 		};
-		Assert.Equal(50f, Trick("Grind").attributePoints.value);
-		Assert.Equal(45, grind(45));
-		int total = grind(30);
-		Assert.True(total < 75);
-		Assert.Equal(total, grind(60));
+		Assert.Equal(200f, Trick("Grind").attributePoints.value);
+		Assert.Equal(270, grind(45));
+		Assert.True(grind(15) > 300);
+		int total = grind(15);
+		Assert.True(total < 450);
+		Assert.Equal(total + 60, grind(60));
 	}
 
 	// A fee the offline balance cannot pay is refused: nothing is taken, the level does not
