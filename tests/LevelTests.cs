@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The level as a player uses it: from the main menu's mode cards into the free-ride level or the
@@ -20,10 +21,14 @@ public class LevelTests
 		get { return Global.global.game; }
 	}
 
-	// Main menu, Play, a mode card by its object name. The sticks start at rest.
-	static void TapModeCard(string card)
+	// Main menu, Play, a mode card by its object name, on a new device or started again on the
+	// same one. The sticks start at rest.
+	static void TapModeCard(string card, bool sameDevice = false)
 	{
-		TestGame.NewDataFolder();
+		if (!sameDevice)
+		{
+			TestGame.NewDataFolder();
+		}
 		TestGame.Boot();
 		foreach (string axis in new[] { "Move Horizontal", "Move Vertical", "Trick Horizontal", "Trick Vertical" })
 		{
@@ -36,9 +41,9 @@ public class LevelTests
 	}
 
 	// Into the free-ride level, where the prepare menu waits for the start button.
-	static MenuPrepare StartFreeRide()
+	static MenuPrepare StartFreeRide(bool sameDevice = false)
 	{
-		TapModeCard("FreeRide");
+		TapModeCard("FreeRide", sameDevice);
 		((MenuGameModeFreeRide)CurrentMenu).OnNextClicked();
 		EngineHost.Run(2f);
 		Assert.True(CurrentMenu is MenuPrepare && CurrentMenu.IsOpen);
@@ -95,10 +100,32 @@ public class LevelTests
 		Assert.True(Game.skater.isSkating && Game.skater.faint == 0);
 	}
 
+	// The pieces of steps 2 to 4 that the blank level lacks, placed as it loads: blank colliders
+	// of the names the board reads, the jump's take-off zone and goal, and a rail beside the lane.
+	static void PlaceTutorialPieces(Scene scene, LoadSceneMode mode)
+	{
+		SceneManager.sceneLoaded -= PlaceTutorialPieces;
+		foreach (string step in new[] { "Step2", "Step3" })
+		{
+			Scenes.Trigger("TutorialTrigger2", GameObject.Find(step).transform, new Vector3(23f, 1f, 0f), new Vector3(6f, 4f, 10f));
+			Scenes.Trigger("TutorialTrigger3", GameObject.Find(step).transform, new Vector3(40f, 1f, 0f), new Vector3(10f, 4f, 10f));
+		}
+		BoxCollider rail = Scenes.Trigger("Rail", GameObject.Find("Step4").transform, new Vector3(40f, 0.15f, 1f), new Vector3(40f, 0.3f, 0.1f));
+		rail.isTrigger = false;
+		rail.gameObject.AddComponent<RailController>();
+		foreach (float x in new[] { -20f, 20f })
+		{
+			Transform point = new GameObject("RailPoint").AddComponent<RailPoint>().transform;
+			point.SetParent(rail.transform, false);
+			point.localPosition = new Vector3(x, 0.15f, 0f);
+		}
+	}
+
 	[Fact]
 	public void TutorialShowsItsStepsAndGoesBackToTheModeMenu()
 	{
 		TapModeCard("Tutorial");
+		SceneManager.sceneLoaded += PlaceTutorialPieces;
 		EngineHost.Run(2f);
 		((MenuPrepare)CurrentMenu).OnStartClicked();
 		EngineHost.Run(2f);
@@ -111,6 +138,19 @@ public class LevelTests
 		Ride("Move Horizontal", 1f, 5f);
 		dialog = (DialogTutor)CurrentMenu;
 		Assert.Equal("如何跳", dialog.labelHeader.text);
+
+		// Steps 2 to 4, each from the start: ride 2 s to the take-off zone and push the trick stick
+		// up, for an ollie (2), held on into the kickflip (3), an ollie onto the rail to grind (4).
+		string[] next = { "如何做技巧", "研磨技巧", "半管" };
+		for (int i = 0; i < next.Length; i++)
+		{
+			dialog.OnRightButtonClicked();
+			EngineHost.Run(2f);
+			Ride("Trick Vertical", 1f, i == 1 ? 0.7f : 0.1f);
+			Ride("Trick Vertical", 0f, 5f);
+			dialog = Assert.IsType<DialogTutor>(CurrentMenu);
+			Assert.Equal(next[i], dialog.labelHeader.text);
+		}
 
 		dialog.OnLeftButtonClicked();
 		EngineHost.Run(1f);
@@ -164,6 +204,10 @@ public class LevelTests
 		prepare.OnStartClicked();
 		EngineHost.Run(0.5f);
 		Assert.Equal("Street board", Game.skateboard.currentBoard.itemName);
+
+		// Stored as the quit stores it and started again, the prepare menu names the stored board.
+		GameEngineSingleton<GameEngineStorage>.Instance.Save();
+		Assert.Equal("Street board", StartFreeRide(true).labelSkateboardLocal.text);
 	}
 
 	[Fact]
