@@ -294,6 +294,7 @@ public class MenuShop : Menu
 
 	public void OnInsufficientFunds(GameEngineShopItem item, string currency)
 	{
+		ShowCurrency(currency, "INSUFFICIENT COINS");
 	}
 
 	public void SimulateReward(int type)

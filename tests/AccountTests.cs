@@ -74,19 +74,18 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void APurchaseShortOfCoinsIsRefusedAndTheBalanceStays()
+	public void APurchaseShortOfCoinsIsRefusedAndTheShopShowsTheCoins()
 	{
-		Card<ShopItemPurchasable>("Boards", "Board2").OnPurchaseClicked();
-		EngineHost.Run(1f);
-		GameEngineMenuManager.menuManager.PopMenu();
-		ShopItemPurchasable extraTime = Card<ShopItemPurchasable>("Items", "ExtraTime");
-		Assert.Equal(0.5f, extraTime.buttonPurchase.canvasGroup.alpha);
+		ShopItemPurchasable board = Card<ShopItemPurchasable>("Boards", "Board4");
+		Assert.Equal(0.5f, board.buttonPurchase.canvasGroup.alpha);
 
-		extraTime.OnPurchaseClicked();
+		board.OnPurchaseClicked();
 		EngineHost.Run(1f);
-		Assert.Equal(50, Balance("CN"));
-		Assert.Empty(Item("ExtraTime").instances);
-		Assert.IsType<MenuShop>(Current);
+		Assert.Equal(500, Balance("CN"));
+		Assert.Empty(Item("Board4").instances);
+		MenuShop shop = (MenuShop)Current;
+		Assert.Equal("INSUFFICIENT COINS", shop.labelHeaderSmall.text);
+		Assert.True(shop.shopCategoryOverview.gameObject.activeSelf);
 	}
 
 	[Fact]
