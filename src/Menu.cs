@@ -201,6 +201,11 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 				}
 			}
 		}
+
+		if (NotificationCanShow(GameEnginePlayerAccountNotification.NotificationType.Offer))
+		{
+			ShowOffer();
+		}
 	}
 
 	void ShowNotification(GameEnginePlayerAccountNotification notification)
@@ -230,6 +235,17 @@ public class Menu : GameEngineMenu, INetworkManagerListener
 		menuManager.PushMenu(menuManager.menuRewardPopup);
 		menuManager.menuRewardPopup.ShowReward(reward);
 		return true;
+	}
+
+	// An offer marked to pop up opens by itself, as far as its own popup rules allow.
+	void ShowOffer()
+	{
+		GameEngineOfferItem offer = GameEngineSingleton<PlayerAccount>.Instance.GetPopupableOffer();
+		if (offer != null && menuManager.menuOfferPopup != null)
+		{
+			menuManager.PushMenu(menuManager.menuOfferPopup);
+			menuManager.menuOfferPopup.ShowOffer(offer, false);
+		}
 	}
 
 

@@ -19,7 +19,7 @@ public class MenuTests
 	}
 
 	// Logged in on the main menu, past what a new account's first start shows over it: the
-	// welcome gift is collected, the notifications are closed.
+	// welcome gift is collected, the notifications and the starter offer are closed.
 	static MenuMain LoggedIn()
 	{
 		TestGame.NewDataFolder();
@@ -27,6 +27,7 @@ public class MenuTests
 		for (int i = 0; i < 5 && !(Manager.CurrentMenu is MenuMain); i++)
 		{
 			if (Manager.CurrentMenu is MenuRewardPopup) { Manager.menuRewardPopup.OnActionClicked(); }
+			else if (Manager.CurrentMenu is MenuOfferPopup) { Manager.menuOfferPopup.OnBackClicked(); }
 			else { Manager.menuNotificationPopup.OnBackClicked(); }
 			EngineHost.Run(1.2f);
 		}
@@ -57,7 +58,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void NewAccountGetsTheWelcomeGiftThenTheNotificationAndTheNews()
+	public void NewAccountGetsTheWelcomeGiftThenTheNotificationTheNewsAndTheStarterOfferOnce()
 	{
 		TestGame.NewDataFolder();
 		TestGame.Boot();
@@ -82,7 +83,14 @@ public class MenuTests
 
 		popup.OnBackClicked();
 		EngineHost.Run(1.2f);
+		MenuOfferPopup offer = Manager.menuOfferPopup;
+		Assert.Same(offer, Manager.CurrentMenu);
+		Assert.Equal("StarterOffer", offer.offerItem.itemID);
+
+		offer.OnActionClicked();
+		EngineHost.Run(3f);
 		Assert.IsType<MenuMain>(Manager.CurrentMenu);
+		Assert.Equal("600", header.labelCoins.text);
 	}
 
 	// Opened at once, before the main menu has logged in, the message centre has no news; opened

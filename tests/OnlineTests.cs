@@ -102,7 +102,7 @@ public class OnlineTests
 		}
 	}
 
-	// This device logged in on the main menu, past the welcome gift and notifications.
+	// This device logged in on the main menu, past the welcome gift, notifications and starter offer.
 	static void Player()
 	{
 		TestGame.NewDataFolder();
@@ -116,6 +116,7 @@ public class OnlineTests
 		{
 			if (Manager.CurrentMenu is MenuRewardPopup) { Manager.menuRewardPopup.OnActionClicked(); }
 			else if (Manager.CurrentMenu is MenuNotificationPopup) { Manager.menuNotificationPopup.OnBackClicked(); }
+			else if (Manager.CurrentMenu is MenuOfferPopup) { Manager.menuOfferPopup.OnBackClicked(); }
 			EngineHost.Run(1.2f);
 		}
 	}
