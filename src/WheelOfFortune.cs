@@ -329,6 +329,12 @@ public class WheelOfFortune : MonoBehaviour
             return;
         }
 
+        if (purchasePremiumSpin)
+        {
+            menuWheel.PurchasePremiumSpin();
+            return;
+        }
+
         particlesPremium.gameObject.SetActive(false);
 
         menuWheel.lastSpinWasFreeSpin = !spinConfiguration.Premium;

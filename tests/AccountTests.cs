@@ -88,17 +88,27 @@ public class AccountTests : IDisposable
 		Assert.True(shop.shopCategoryOverview.gameObject.activeSelf);
 	}
 
+	// With the free spin given up, the spin button asks to buy a premium spin, which fails unpaid.
 	[Fact]
-	public void BuyingAPremiumSpinWithRealMoneyFailsUnpaid()
+	public void WithNoSpinLeftTheSpinButtonBuysAPremiumSpinUnpaid()
 	{
 		header.OnWheelClicked();
+		EngineHost.Run(0.5f);
 		MenuWheelFortune wheel = Find<MenuWheelFortune>();
-		wheel.PurchasePremiumSpin();
-		Assert.True(wheel.spinnerActive);
-
+		wheel.OnBackClicked();
+		((Dialog)Current).OnLeftButtonClicked();
 		EngineHost.Run(1f);
+		header.OnWheelClicked();
+		EngineHost.Run(0.5f);
+		Assert.Equal("获得高级旋转", wheel.wheelOfFurtune.labelHeader.text);
+
+		wheel.wheelOfFurtune.PushClicked();
+		Assert.True(wheel.spinnerActive);
+		EngineHost.Run(15f);
 		Assert.False(wheel.spinnerActive);
+		Assert.Same(wheel, Current);
 		Assert.Equal(0, Balance("SP"));
+		Assert.Equal(500, Balance("CN"));
 		Assert.False(Account.spinConfigurations.Premium.CanSpin);
 	}
 
