@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -128,6 +130,28 @@ public class MenuTests
 		EngineHost.Run(0.1f);
 		Assert.Same(messages, Manager.CurrentMenu);
 		Assert.False(news.panelUnread.gameObject.activeSelf);
+	}
+
+	// A notification the title gives with 1,500 coins shows them on its button and pays them when
+	// collected (here it is put into the backend's state, then the game starts again).
+	[Fact]
+	public void CollectingANotificationsCoinsAddsThemToTheBalance()
+	{
+		LoggedIn();
+		string path = Path.Combine(Application.persistentDataPath, "playfab.json");
+		JObject state = JObject.Parse(File.ReadAllText(path));
+		foreach (JProperty player in state["Players"])
+		{
+			player.Value["ReadOnlyData"]["Notifications"]["Value"] = "[{\"Id\":\"Gift\",\"Title\":\"礼物\",\"Message\":\"送给你的硬币\",\"ActionLabel\":\"收集\",\"RewardCurrency\":\"CN\",\"RewardCurrencyValue\":1500}]";
+		}
+		File.WriteAllText(path, state.ToString());
+		TestGame.Boot();
+		MenuNotificationPopup popup = (MenuNotificationPopup)Manager.CurrentMenu;
+		Assert.Equal("收集 1,500", popup.labelAction.text);
+
+		popup.OnActionClicked();
+		EngineHost.Run(1f);
+		Assert.Equal("2,100", UnityEngine.Object.FindObjectOfType<MenuHeader>().labelCoins.text);
 	}
 
 	[Fact]

@@ -192,12 +192,17 @@ namespace PlayFab
 		static JArray Notifications(Title t) =>
 			t.Me.ReadOnlyData.TryGetValue("Notifications", out var record) ? JArray.Parse(record.Value) : new JArray();
 
+		// A completed notification pays its reward currency.
 		static JObject CompleteNotification(Title t, JObject a)
 		{
 			var list = Notifications(t);
-			foreach (var done in list.Where(n => (string)n["Id"] == (string)a["Id"]).ToList()) done.Remove();
+			foreach (var done in list.Where(n => (string)n["Id"] == (string)a["Id"]).ToList())
+			{
+				if (((bool?)a["Completed"] ?? false) && done["RewardCurrency"] != null) t.Add(t.Me, (string)done["RewardCurrency"], (int?)done["RewardCurrencyValue"] ?? 0);
+				done.Remove();
+			}
 			t.Me.ReadOnlyData["Notifications"] = new UserDataRecord { Value = list.ToString(Formatting.None), LastUpdated = t.Now, Permission = UserDataPermission.Private };
-			return new JObject();
+			return WithInventory(t);
 		}
 
 		// The fee comes from the title's event configuration (a free ride names its own).
