@@ -106,13 +106,20 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 		}, _error);
 	}
 
-	// Google Play Games sign-in is not part of this build
+	// The platform signs the player in to Google Play Games first, only then the device logs in
 	public void LoginWithGooglePlay(bool createAccount, Action<LoginResult> _result, Action<PlayFabError> _error)
 	{
-		if (_error != null)
+		Social.localUser.Authenticate((bool success) =>
 		{
-			_error(GeneratePlayfabError("Google Play Games is not available", PlayFabErrorCode.NotAuthenticated));
-		}
+			if (success)
+			{
+				Login(_result, _error);
+			}
+			else if (_error != null)
+			{
+				_error(GeneratePlayfabError("Google Play Games sign-in failed", PlayFabErrorCode.NotAuthenticated));
+			}
+		});
 	}
 
 	// The device leaves the account and starts over as a new guest

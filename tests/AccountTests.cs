@@ -253,7 +253,7 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void FacebookAndGooglePlayLoginSayTheyAreNotAvailable()
+	public void FacebookIsNotSupportedAndNoOneIsSignedInToGooglePlay()
 	{
 		MenuLoginZendator login = OpenLogin();
 		login.OnLoginFacebook();
@@ -261,7 +261,7 @@ public class AccountTests : IDisposable
 
 		login.OnLoginGooglePlay();
 		EngineHost.Run(0.5f);
-		Assert.Equal("Google Play Games is not available", login.labelStatusLogin.text);
+		Assert.Equal("Google Play Games sign-in failed", login.labelStatusLogin.text);
 		Assert.False(login.spinnerActive);
 		Assert.True(Account.IsUserLoggedIn());
 	}
