@@ -74,32 +74,41 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void APurchaseShortOfCoinsIsRefusedAndTheBalanceStays()
+	public void APurchaseShortOfCoinsIsRefusedAndTheShopShowsTheCoins()
 	{
-		Card<ShopItemPurchasable>("Boards", "Board2").OnPurchaseClicked();
-		EngineHost.Run(1f);
-		GameEngineMenuManager.menuManager.PopMenu();
-		ShopItemPurchasable extraTime = Card<ShopItemPurchasable>("Items", "ExtraTime");
-		Assert.Equal(0.5f, extraTime.buttonPurchase.canvasGroup.alpha);
+		ShopItemPurchasable board = Card<ShopItemPurchasable>("Boards", "Board4");
+		Assert.Equal(0.5f, board.buttonPurchase.canvasGroup.alpha);
 
-		extraTime.OnPurchaseClicked();
+		board.OnPurchaseClicked();
 		EngineHost.Run(1f);
-		Assert.Equal(50, Balance("CN"));
-		Assert.Empty(Item("ExtraTime").instances);
-		Assert.IsType<MenuShop>(Current);
+		Assert.Equal(500, Balance("CN"));
+		Assert.Empty(Item("Board4").instances);
+		MenuShop shop = (MenuShop)Current;
+		Assert.Equal("INSUFFICIENT COINS", shop.labelHeaderSmall.text);
+		Assert.True(shop.shopCategoryOverview.gameObject.activeSelf);
 	}
 
+	// With the free spin given up, the spin button asks to buy a premium spin, which fails unpaid.
 	[Fact]
-	public void BuyingAPremiumSpinWithRealMoneyFailsUnpaid()
+	public void WithNoSpinLeftTheSpinButtonBuysAPremiumSpinUnpaid()
 	{
 		header.OnWheelClicked();
+		EngineHost.Run(0.5f);
 		MenuWheelFortune wheel = Find<MenuWheelFortune>();
-		wheel.PurchasePremiumSpin();
-		Assert.True(wheel.spinnerActive);
-
+		wheel.OnBackClicked();
+		((Dialog)Current).OnLeftButtonClicked();
 		EngineHost.Run(1f);
+		header.OnWheelClicked();
+		EngineHost.Run(0.5f);
+		Assert.Equal("获得高级旋转", wheel.wheelOfFurtune.labelHeader.text);
+
+		wheel.wheelOfFurtune.PushClicked();
+		Assert.True(wheel.spinnerActive);
+		EngineHost.Run(15f);
 		Assert.False(wheel.spinnerActive);
+		Assert.Same(wheel, Current);
 		Assert.Equal(0, Balance("SP"));
+		Assert.Equal(500, Balance("CN"));
 		Assert.False(Account.spinConfigurations.Premium.CanSpin);
 	}
 
@@ -244,7 +253,7 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void FacebookAndGooglePlayLoginSayTheyAreNotAvailable()
+	public void FacebookIsNotSupportedAndNoOneIsSignedInToGooglePlay()
 	{
 		MenuLoginZendator login = OpenLogin();
 		login.OnLoginFacebook();
@@ -252,7 +261,7 @@ public class AccountTests : IDisposable
 
 		login.OnLoginGooglePlay();
 		EngineHost.Run(0.5f);
-		Assert.Equal("Google Play Games is not available", login.labelStatusLogin.text);
+		Assert.Equal("Google Play Games sign-in failed", login.labelStatusLogin.text);
 		Assert.False(login.spinnerActive);
 		Assert.True(Account.IsUserLoggedIn());
 	}

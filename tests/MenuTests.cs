@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -20,7 +21,7 @@ public class MenuTests
 	}
 
 	// Logged in on the main menu, past what a new account's first start shows over it: the
-	// welcome gift is collected, the notifications are closed.
+	// welcome gift is collected, the notifications and the starter offer are closed.
 	static MenuMain LoggedIn()
 	{
 		TestGame.NewDataFolder();
@@ -28,6 +29,7 @@ public class MenuTests
 		for (int i = 0; i < 5 && !(Manager.CurrentMenu is MenuMain); i++)
 		{
 			if (Manager.CurrentMenu is MenuRewardPopup) { Manager.menuRewardPopup.OnActionClicked(); }
+			else if (Manager.CurrentMenu is MenuOfferPopup) { Manager.menuOfferPopup.OnBackClicked(); }
 			else { Manager.menuNotificationPopup.OnBackClicked(); }
 			EngineHost.Run(1.2f);
 		}
@@ -58,7 +60,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void NewAccountGetsTheWelcomeGiftThenTheNotificationAndTheNews()
+	public void NewAccountGetsTheWelcomeGiftThenTheNotificationTheNewsAndTheStarterOfferOnce()
 	{
 		TestGame.NewDataFolder();
 		TestGame.Boot();
@@ -83,7 +85,14 @@ public class MenuTests
 
 		popup.OnBackClicked();
 		EngineHost.Run(1.2f);
+		MenuOfferPopup offer = Manager.menuOfferPopup;
+		Assert.Same(offer, Manager.CurrentMenu);
+		Assert.Equal("StarterOffer", offer.offerItem.itemID);
+
+		offer.OnActionClicked();
+		EngineHost.Run(3f);
 		Assert.IsType<MenuMain>(Manager.CurrentMenu);
+		Assert.Equal("600", header.labelCoins.text);
 	}
 
 	// Opened at once, before the main menu has logged in, the message centre has no news; opened
@@ -121,6 +130,28 @@ public class MenuTests
 		EngineHost.Run(0.1f);
 		Assert.Same(messages, Manager.CurrentMenu);
 		Assert.False(news.panelUnread.gameObject.activeSelf);
+	}
+
+	// A notification the title gives with 1,500 coins shows them on its button and pays them when
+	// collected (here it is put into the backend's state, then the game starts again).
+	[Fact]
+	public void CollectingANotificationsCoinsAddsThemToTheBalance()
+	{
+		LoggedIn();
+		string path = Path.Combine(Application.persistentDataPath, "playfab.json");
+		JObject state = JObject.Parse(File.ReadAllText(path));
+		foreach (JProperty player in state["Players"])
+		{
+			player.Value["ReadOnlyData"]["Notifications"]["Value"] = "[{\"Id\":\"Gift\",\"Title\":\"礼物\",\"Message\":\"送给你的硬币\",\"ActionLabel\":\"收集\",\"RewardCurrency\":\"CN\",\"RewardCurrencyValue\":1500}]";
+		}
+		File.WriteAllText(path, state.ToString());
+		TestGame.Boot();
+		MenuNotificationPopup popup = (MenuNotificationPopup)Manager.CurrentMenu;
+		Assert.Equal("收集 1,500", popup.labelAction.text);
+
+		popup.OnActionClicked();
+		EngineHost.Run(1f);
+		Assert.Equal("2,100", UnityEngine.Object.FindObjectOfType<MenuHeader>().labelCoins.text);
 	}
 
 	[Fact]
