@@ -10,7 +10,6 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static bool QuitRequested { get; internal set; }
-		public static readonly List<string> OpenedUrls = new List<string>();
 
 		public static void RegisterScene(string name, Action setup) => SceneManager.setups[name] = setup;
 		public static void Frame() => PlayerLoop.Frame();
@@ -28,7 +27,7 @@ namespace UnityEngine
 			Coroutines.Reset(); Invokes.Reset(); Physics.Reset();
 			SceneManager.Reset(); Resources.Reset(); PlayerPrefs.Reset();
 			Time.Reset(); Input.Reset();
-			QuitRequested = false; OpenedUrls.Clear();
+			QuitRequested = false;
 		}
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -14,7 +14,6 @@ namespace UnityEngine
 			entries.Add(new Entry { owner = owner, name = name, due = Time.timeD + time, rate = rate });
 		}
 		internal static void Cancel(MonoBehaviour owner, string name) => entries.RemoveAll(e => e.owner == (object)owner && (name == null || e.name == name));
-		internal static bool IsInvoking(MonoBehaviour owner, string name) => entries.Exists(e => e.owner == (object)owner && (name == null || e.name == name));
 
 		internal static void Step()
 		{

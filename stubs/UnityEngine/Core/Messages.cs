@@ -47,6 +47,5 @@ namespace UnityEngine
 			return any;
 		}
 
-		internal static void Clear() => cache.Clear();
 	}
 }

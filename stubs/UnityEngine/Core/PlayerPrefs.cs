@@ -18,11 +18,7 @@ namespace UnityEngine
 				return values;
 			}
 		}
-		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
-		public static void SetString(string key, string value) => Values[key] = value;
-		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) => Values.Remove(key);
 		public static void Save() { if (values != null) File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented)); }
 		internal static void Reset() => values = null;
 	}

@@ -34,11 +34,6 @@ namespace UnityEngine
 			get { var lp = localPosition; var r = AnchorRef; return new Vector2(lp.x - r.x, lp.y - r.y); }
 			set { var r = AnchorRef; localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z); }
 		}
-		public Vector3 anchoredPosition3D
-		{
-			get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-			set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-		}
 		// Changing anchors, pivot or size keeps anchoredPosition, as in Unity.
 		void Keep(System.Action change) { var ap = anchoredPosition; change(); anchoredPosition = ap; }
 		public Vector2 anchorMin { get { return aMin; } set { Keep(() => aMin = value); } }

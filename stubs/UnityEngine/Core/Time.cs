@@ -8,12 +8,10 @@ namespace UnityEngine
 		static float scale = 1f;
 
 		public static float time => (float)timeD;
-		public static float unscaledTime => (float)unscaledD;
 		public static float realtimeSinceStartup => (float)unscaledD;
 		public static float timeSinceLevelLoad => (float)(timeD - levelStart);
 		public static float deltaTime => Step * scale;
 		public static float unscaledDeltaTime => Step;
-		public static float smoothDeltaTime => Step * scale;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
 		public static int frameCount { get; private set; }

@@ -23,7 +23,6 @@ namespace UnityEngine
 	{
 		static GUISkin s;
 		public static GUISkin skin { get { return s ?? (s = ScriptableObject.CreateInstance<GUISkin>()); } set { s = value; } }
-		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static bool Toggle(Rect position, bool value, string text) => value;
 	}

@@ -20,7 +20,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-	public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
+	public interface ILayoutController { }
 	public interface ILayoutSelfController : ILayoutController { }
 
 	[RequireComponent(typeof(RectTransform))]
@@ -28,13 +28,9 @@ namespace UnityEngine.UI
 	{
 		public RectOffset padding { get; set; } = new RectOffset();
 		public virtual void SetLayoutHorizontal() { }
-		public virtual void SetLayoutVertical() { }
 	}
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		public float spacing { get; set; }
-	}
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected HorizontalLayoutGroup() { } }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected VerticalLayoutGroup() { } }
 

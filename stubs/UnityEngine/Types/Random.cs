@@ -6,7 +6,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random(0);
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		public static float value => (float)(rng.Next() / (double)(int.MaxValue - 1));
 		public static float Range(float min, float max) => min + (max - min) * value;
@@ -15,8 +14,5 @@ namespace UnityEngine
 			if (min == max) return min;
 			return min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);
 		}
-		public static Vector2 insideUnitCircle { get { for (;;) { var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1f) return v; } } }
-		public static Vector3 insideUnitSphere { get { for (;;) { var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1f) return v; } } }
-		public static Vector3 onUnitSphere { get { for (;;) { var v = insideUnitSphere; if (v.sqrMagnitude > 1e-6f) return v.normalized; } } }
 	}
 }

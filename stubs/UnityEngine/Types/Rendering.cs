@@ -30,7 +30,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; instanced = true; }
 		}
-		public Material[] materials { get { var _ = material; return (Material[])mats.Clone(); } set { sharedMaterials = value; instanced = true; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -38,7 +37,6 @@ namespace UnityEngine
 	public class TrailRenderer : Renderer { }
 	public sealed class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
 
@@ -50,10 +48,7 @@ namespace UnityEngine
 		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else if (channel == 1) uv2 = uvs.ToArray(); }
 	}
 
-	public sealed class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
-	}
+	public sealed class Shader : Object { }
 
 	// Properties by name; "_Color" and "_MainTex" back color and mainTexture.
 	public class Material : Object
@@ -69,11 +64,8 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public bool HasProperty(string name) => props.ContainsKey(name);
 		public void SetColor(string name, Color value) => props[name] = value;
 		public Color GetColor(string name) => Get(name, Color.white);
-		public void SetFloat(string name, float value) => props[name] = value;
-		public float GetFloat(string name) => Get(name, 0f);
 		public void SetTexture(string name, Texture value) => props[name] = value;
 		public Texture GetTexture(string name) => Get<Texture>(name, null);
 		public void SetTextureOffset(string name, Vector2 value) => props[name + "#offset"] = value;
@@ -105,19 +97,15 @@ namespace UnityEngine
 	// No particles are simulated: the system is alive while it plays.
 	public sealed class ParticleSystem : Component
 	{
-		bool playing, paused;
-		public bool isPlaying => playing && !paused;
+		bool playing;
+		public bool isPlaying => playing;
 		public bool enableEmission { get; set; } = true;
 		public float startSize { get; set; } = 1f;
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 		public void Play() => Play(true);
-		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = true; p.paused = false; } }
+		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) p.playing = true; }
 		public void Stop() => Stop(true);
-		public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) { p.playing = false; p.paused = false; } }
-		public void Pause() => Pause(true);
-		public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.playing) p.paused = true; }
-		public bool IsAlive() => IsAlive(true);
+		public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) p.playing = false; }
 		public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.playing);
-		public void Emit(int count) { }
 	}
 }

@@ -1,7 +1,4 @@
-// Stand-in for the Unity engine: Screen, QualitySettings, RenderSettings, Caching, SystemInfo and Gizmos (a fixed 1920x1080 landscape device).
-using System;
-using System.IO;
-
+// Stand-in for the Unity engine: Screen, QualitySettings, RenderSettings, Caching and Gizmos (a fixed 1920x1080 landscape device).
 namespace UnityEngine
 {
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -19,7 +16,6 @@ namespace UnityEngine
 		public static float dpi { get; internal set; } = 320f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static Rect safeArea => new Rect(0, 0, width, height);
 	}
 
 	public static class QualitySettings
@@ -40,25 +36,6 @@ namespace UnityEngine
 	public static class Caching
 	{
 		public static bool ClearCache() => true;
-	}
-
-	public static class SystemInfo
-	{
-		static string id;
-		// A random id kept in the data folder, so the same folder always gives the same id.
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				if (id != null) return id;
-				var file = Path.Combine(Application.persistentDataPath, "device-id");
-				if (File.Exists(file)) id = File.ReadAllText(file).Trim();
-				if (string.IsNullOrEmpty(id)) { id = Guid.NewGuid().ToString("N"); File.WriteAllText(file, id); }
-				return id;
-			}
-		}
-		public static string deviceModel => "Headless";
-		public static string operatingSystem => Environment.OSVersion.ToString();
 	}
 
 	public static class Gizmos

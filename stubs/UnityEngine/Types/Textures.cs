@@ -27,7 +27,6 @@ namespace UnityEngine
 		}
 		public TextureFormat format { get; private set; }
 
-		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = color; }
 		public Color[] GetPixels() => (Color[])pixels.Clone();
 		public void SetPixels(Color[] colors)
@@ -37,7 +36,6 @@ namespace UnityEngine
 		}
 		public bool Resize(int width, int height) { w = Math.Max(1, width); h = Math.Max(1, height); pixels = new Color[w * h]; return true; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// A valid PNG (8-bit RGBA, filter 0 on every row), rows stored bottom-up in Unity's pixel order flipped to top-down.
@@ -60,7 +58,6 @@ namespace UnityEngine
 		}
 		// No JPEG encoder here: the same PNG bytes (LoadImage reads them back).
 		public byte[] EncodeToJPG() => EncodeToPNG();
-		public byte[] EncodeToJPG(int quality) => EncodeToPNG();
 
 		// Reads the size of any PNG; the pixels only of the plain RGBA form EncodeToPNG writes (others stay blank white).
 		public bool LoadImage(byte[] data) => LoadImage(data, false);

@@ -29,19 +29,14 @@ namespace UnityEngine.UI
 	{
 		protected Graphic() { }
 		public virtual Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform => transform as RectTransform;
-		public Canvas canvas => GetComponentInParent<Canvas>();
-		public virtual void SetAllDirty() { }
 		public virtual void SetVerticesDirty() { }
-		public virtual void SetLayoutDirty() { }
 		protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
 	}
 
 	public class MaskableGraphic : Graphic
 	{
 		protected MaskableGraphic() { }
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Text : MaskableGraphic
@@ -50,17 +45,12 @@ namespace UnityEngine.UI
 		string t = "";
 		public virtual string text { get { return t; } set { t = value ?? ""; } }
 		public int fontSize { get; set; } = 14;
-		public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		protected Image() { }
 		public Sprite sprite { get; set; }
-		public Type type { get; set; }
-		float fill = 1f;
-		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 	}
 
 	public struct UIVertex
@@ -69,7 +59,6 @@ namespace UnityEngine.UI
 		public Vector3 normal;
 		public Color32 color;
 		public Vector2 uv0;
-		public static UIVertex simpleVert => new UIVertex { normal = Vector3.back, color = Color.white };
 	}
 
 	// Collects the vertices a graphic would draw; nothing reads them.
@@ -78,17 +67,8 @@ namespace UnityEngine.UI
 		readonly List<UIVertex> verts = new List<UIVertex>();
 		readonly List<int> indices = new List<int>();
 		public int currentVertCount => verts.Count;
-		public int currentIndexCount => indices.Count;
 		public void Clear() { verts.Clear(); indices.Clear(); }
 		public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back });
-		public void AddVert(UIVertex v) => verts.Add(v);
 		public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-		public void AddUIVertexQuad(UIVertex[] verts)
-		{
-			int start = currentVertCount;
-			foreach (var v in verts) AddVert(v);
-			AddTriangle(start, start + 1, start + 2);
-			AddTriangle(start + 2, start + 3, start);
-		}
 	}
 }
