@@ -58,8 +58,6 @@ public class Room : RoomInfo
 {
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
 	internal int masterId;
-
-	public int PlayerCount => players.Count;
 }
 
 public static class PhotonNetwork

@@ -11,7 +11,7 @@ namespace PlayFab.ClientModels
 
 	public class CatalogItem
 	{
-		public string ItemId, ItemClass, CatalogVersion, DisplayName, Description, CustomData;
+		public string ItemId, ItemClass, DisplayName, Description, CustomData;
 		public Dictionary<string, uint> VirtualCurrencyPrices;
 		public List<string> Tags;
 		public CatalogItemConsumableInfo Consumable;
@@ -37,8 +37,8 @@ namespace PlayFab.ClientModels
 	}
 
 	public class VirtualCurrencyRechargeTime { public int RechargeMax, SecondsToRecharge; public DateTime RechargeTime; }
-	public class TradeInfo { public string TradeId, OfferingPlayerId; }
-	public class GenericServiceId { public string ServiceName, UserId; }
+	public class TradeInfo { }
+	public class GenericServiceId { }
 
 	public class UserAccountInfo
 	{
@@ -52,13 +52,13 @@ namespace PlayFab.ClientModels
 	}
 	public class UserTitleInfo { public string DisplayName, AvatarUrl; public DateTime Created; public DateTime? FirstLogin, LastLogin; }
 	public class UserPrivateAccountInfo { public string Email; }
-	public class UserFacebookInfo { public string FacebookId, FullName; }
+	public class UserFacebookInfo { public string FacebookId; }
 	public class UserGoogleInfo { public string GoogleId; }
 	public class UserGameCenterInfo { public string GameCenterId; }
 
 	public class UserDataRecord { public string Value; public DateTime LastUpdated; public UserDataPermission? Permission; }
 	public class StatisticValue { public string StatisticName; public int Value; public uint Version; }
-	public class StatisticModel { public string Name; public int Value, Version; }
+	public class StatisticModel { public string Name; public int Value; }
 	public class LocationModel { public CountryCode? CountryCode; }
 	public class PlayerProfileModel
 	{
@@ -122,7 +122,7 @@ namespace PlayFab.ClientModels
 	public class GetPlayerCombinedInfoRequest : PlayFabRequestCommon { public string PlayFabId; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
 	public class GetPlayerCombinedInfoResult : PlayFabResultCommon { public string PlayFabId; public GetPlayerCombinedInfoResultPayload InfoResultPayload; }
 	public class UpdateUserDataRequest : PlayFabRequestCommon { public Dictionary<string, string> Data; public UserDataPermission? Permission; }
-	public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+	public class UpdateUserDataResult : PlayFabResultCommon { }
 	public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; }
 	public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; }
 	public class ExecuteCloudScriptRequest : PlayFabRequestCommon { public string FunctionName; public object FunctionParameter; public bool? GeneratePlayStreamEvent; }
@@ -155,9 +155,9 @@ namespace PlayFab.ClientModels
 	public class RemoveFriendResult : PlayFabResultCommon { }
 	public class GetTitleNewsRequest : PlayFabRequestCommon { public int? Count; }
 	public class GetTitleNewsResult : PlayFabResultCommon { public List<TitleNewsItem> News; }
-	public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
+	public class GetCatalogItemsRequest : PlayFabRequestCommon { }
 	public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
-	public class GetStoreItemsRequest : PlayFabRequestCommon { public string StoreId, CatalogVersion; }
+	public class GetStoreItemsRequest : PlayFabRequestCommon { public string StoreId; }
 	public class GetStoreItemsResult : PlayFabResultCommon { public string StoreId; public List<StoreItem> Store; }
 	public class UpdateAvatarUrlRequest : PlayFabRequestCommon { public string ImageUrl; }
 	public class EmptyResponse : PlayFabResultCommon { }

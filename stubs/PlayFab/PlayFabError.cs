@@ -24,10 +24,7 @@ namespace PlayFab
 }
 
 // The build configuration's PlayFab settings asset (outside any namespace, as in the SDK).
-public class PlayFabSharedSettings : UnityEngine.ScriptableObject
-{
-	public string TitleId;
-}
+public class PlayFabSharedSettings : UnityEngine.ScriptableObject { }
 
 namespace PlayFab.SharedModels
 {
