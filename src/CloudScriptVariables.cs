@@ -6,6 +6,4 @@ using System;
 [Serializable]
 public class CloudScriptVariables
 {
-	public string name;
-	public string value;
 }

@@ -62,12 +62,6 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
 		FetchRequestedProducts();
 	}
 
-	public void OnInitializeFailed(InitializationFailureReason error)
-	{
-		initializing = false;
-		Debug.LogWarning("GameEngineInAppPurchase: store not available, " + error);
-	}
-
 	public bool ShouldShowInApps()
 	{
 		return GameEngine.buildConfiguration.inAppSupported && IsInitialized();
@@ -95,7 +89,6 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
 		}
 
 		GameEngineInAppPurchaseProduct inAppProduct = new GameEngineInAppPurchaseProduct();
-		inAppProduct.productId = productId;
 		inAppProduct.formattedPrice = product.metadata.localizedPriceString;
 		return inAppProduct;
 	}

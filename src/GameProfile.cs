@@ -73,7 +73,6 @@ public class GameProfile : GameEngineSingleton<GameProfile>
 		selectedEventConfiguration = null;
 		selectedLevelDefinition = levelDefinition;
 		selectedGameModeDefinition = GetGameModeDefinition(gameMode);
-		startedLevelScene = true;
 	}
 
 	/// <summary>
@@ -86,7 +85,6 @@ public class GameProfile : GameEngineSingleton<GameProfile>
 		{
 			selectedLevelDefinition = eventConfiguration.eventDefinition.levelDefinition;
 			selectedGameModeDefinition = GetGameModeDefinition(eventConfiguration.eventDefinition.eventGameMode);
-			startedLevelScene = true;
 		}
 	}
 

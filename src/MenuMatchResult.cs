@@ -185,7 +185,7 @@ public class MenuMatchResult : Menu
 		previewOther.Winner(!doRefund && !GameEngineSingleton<GameProfile>.Instance.multiplayerResult.win && !GameEngineSingleton<GameProfile>.Instance.multiplayerResult.draw);
 
 		coinDoubler = false;
-		// The doubler item applies only to wins in Normal or Simulate events and must not have
+		// The doubler item applies only to wins in Random or Simulate events and must not have
 		// expired. It then shows and credits twice the counted coins.
 		if (itemCoinDoubler.ExpiresInSeconds() > 0 && GameEngineSingleton<GameProfile>.Instance.multiplayerResult.win)
 		{
