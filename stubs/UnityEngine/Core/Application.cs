@@ -29,6 +29,6 @@ namespace UnityEngine
 			EngineHost.QuitRequested = true;
 			if (PlayerLoop.inFrame) PlayerLoop.quitPending = true; else PlayerLoop.DoQuit();
 		}
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+		public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
 	}
 }

@@ -10,6 +10,7 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static bool QuitRequested { get; internal set; }
+		public static readonly List<string> OpenedUrls = new List<string>();
 
 		public static void RegisterScene(string name, Action setup) => SceneManager.setups[name] = setup;
 		public static void Frame() => PlayerLoop.Frame();
@@ -27,7 +28,7 @@ namespace UnityEngine
 			Coroutines.Reset(); Invokes.Reset(); Physics.Reset();
 			SceneManager.Reset(); Resources.Reset(); PlayerPrefs.Reset();
 			Time.Reset(); Input.Reset();
-			QuitRequested = false;
+			QuitRequested = false; OpenedUrls.Clear();
 		}
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
