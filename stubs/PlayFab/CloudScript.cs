@@ -11,7 +11,7 @@ namespace PlayFab
 	// The script's own data about a player (PlayFab's internal user data).
 	internal class ScriptData
 	{
-		public int FreeTarget = -1, PremiumTarget = -1, ConsecutiveRefunds, TotalRefunds, LastWinPot, Interstitials;
+		public int FreeTarget = -1, PremiumTarget = -1, ConsecutiveRefunds, TotalRefunds, LastWinPot;
 		public string VideoSpinDay, OfferedTestBoard;
 		public JObject OpenEvent;
 		public List<string> CompletedOffers = new List<string>();
@@ -46,7 +46,7 @@ namespace PlayFab
 			["GetCombinedLeaderboard"] = GetCombinedLeaderboard,
 			["GetEventCollections"] = (t, a) => new JObject { ["EventCollections"] = t.EventCollections() },
 			["ShouldShowInterstitial"] = (t, a) => new JObject { ["Show"] = false, ["Rewarded"] = false },
-			["DidShowInterstitial"] = (t, a) => { t.Me.Script.Interstitials++; return new JObject(); },
+			["DidShowInterstitial"] = (t, a) => new JObject(),
 		};
 
 		internal static ExecuteCloudScriptResult Execute(Title t, ExecuteCloudScriptRequest request)

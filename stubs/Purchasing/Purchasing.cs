@@ -38,8 +38,7 @@ namespace UnityEngine.Purchasing
 		public ProductMetadata metadata { get; }
 		public bool availableToPurchase => true;
 		public bool hasReceipt => receipt != null;
-		public string receipt { get; internal set; }
-		public string transactionID { get; internal set; }
+		public string receipt { get; }
 	}
 
 	public class ProductCollection
@@ -51,14 +50,12 @@ namespace UnityEngine.Purchasing
 
 	public class PurchaseEventArgs
 	{
-		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
 		public Product purchasedProduct { get; }
 	}
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
 
@@ -78,10 +75,6 @@ namespace UnityEngine.Purchasing
 
 	public class StandardPurchasingModule : IPurchasingModule
 	{
-		// Test-only switch: nothing in the game, the start or a configuration sets it. While it is
-		// false every purchase fails as unpaid; a test sets it to let its own purchase pass.
-		public static bool TestPurchaseSucceeds;
-
 		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
 		public static StandardPurchasingModule Instance() => instance;
 	}

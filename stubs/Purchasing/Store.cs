@@ -1,8 +1,7 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): the billing store; it answers on a later frame, and a purchase fails unpaid unless a test set StandardPurchasingModule.TestPurchaseSucceeds.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the billing store; it answers on a later frame, and every purchase fails unpaid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -29,25 +28,11 @@ namespace UnityEngine.Purchasing
 				Later(() => listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable)), PurchaseFailureReason.ProductUnavailable));
 				return;
 			}
-			if (!StandardPurchasingModule.TestPurchaseSucceeds)
-			{
-				Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
-				return;
-			}
-			product.transactionID = Guid.NewGuid().ToString("N");
-			string json = JsonConvert.SerializeObject(new { orderId = product.transactionID, productId, purchaseToken = product.transactionID });
-			product.receipt = JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = product.transactionID, Payload = JsonConvert.SerializeObject(new { json, signature = "" }) });
-			Later(() =>
-			{
-				if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete) ConfirmPendingPurchase(product);
-			});
+			Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 		}
 
-		// A consumed purchase leaves no receipt behind.
-		public void ConfirmPendingPurchase(Product product)
-		{
-			if (product != null) { product.receipt = null; product.transactionID = null; }
-		}
+		// Nothing is ever paid, so no purchase is pending.
+		public void ConfirmPendingPurchase(Product product) { }
 
 		public void FetchAdditionalProducts(HashSet<ProductDefinition> additionalProducts, Action successCallback, Action<InitializationFailureReason> failCallback)
 		{

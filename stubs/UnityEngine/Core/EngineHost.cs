@@ -17,9 +17,6 @@ namespace UnityEngine
 		public static void Run(float seconds) { for (int i = 0, n = (int)Math.Round(seconds * 60.0); i < n; i++) Frame(); }
 
 		public static void SetKey(KeyCode key, bool down) { if (down) Input.fedKeys.Add(key); else Input.fedKeys.Remove(key); }
-		public static void SetMouseButton(int button, bool down) => Input.fedButtons[button] = down;
-		public static void SetMousePosition(Vector3 position) => Input.fedMouse = position;
-		public static void SetTouches(params Touch[] touches) => Input.fedTouches = touches ?? new Touch[0];
 
 		// Everything goes: objects (DontDestroyOnLoad ones too), scenes, time, input, PlayerPrefs cache, loaded resources.
 		public static void Reset()
