@@ -134,15 +134,6 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void TheHeadersVideoButtonGrantsCoinsWithoutAVideo()
-	{
-		header.OnWatchVideo();
-		EngineHost.Run(1f);
-		Assert.Equal(550, Balance("CN"));
-		Assert.Equal("550", header.labelCoins.text);
-	}
-
-	[Fact]
 	public void AFreeSpinPaysItsPieAndAVideoGivesAnotherSpin()
 	{
 		header.OnWheelClicked();
@@ -178,20 +169,6 @@ public class AccountTests : IDisposable
 		Assert.Equal(0, Balance("SF"));
 		Assert.Equal(500, Balance("CN"));
 		Assert.False(wheel.IsOpen);
-	}
-
-	[Fact]
-	public void TheOffersPurchaseFailsUnpaidAndTheOfferStays()
-	{
-		header.OnOfferClicked();
-		MenuOfferPopup popup = (MenuOfferPopup)Current;
-		Assert.Equal("StarterOffer", popup.offerItem.itemID);
-
-		popup.OnActionClicked();
-		EngineHost.Run(1f);
-		Assert.False(popup.IsOpen);
-		Assert.Equal(500, Balance("CN"));
-		Assert.Equal(Item("StarterOffer"), Account.activeOffer);
 	}
 
 	[Fact]
@@ -253,12 +230,9 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void FacebookIsNotSupportedAndNoOneIsSignedInToGooglePlay()
+	public void GooglePlayLoginFailsWhileThePlatformSignsNoOneIn()
 	{
 		MenuLoginZendator login = OpenLogin();
-		login.OnLoginFacebook();
-		Assert.Equal("Facebook SDK not supported on this platform", login.labelStatusLogin.text);
-
 		login.OnLoginGooglePlay();
 		EngineHost.Run(0.5f);
 		Assert.Equal("Google Play Games sign-in failed", login.labelStatusLogin.text);

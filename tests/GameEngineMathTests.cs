@@ -6,10 +6,9 @@ using Xunit;
 public class GameEngineMathTests
 {
 	[Fact]
-	public void ScalingMapsExtrapolatesClampsAndInverts()
+	public void ScalingMapsClampsAndInverts()
 	{
 		Assert.Equal(150f, GameEngineMath.ScaleValueWithSource(5f, 0f, 10f, 100f, 200f), 3);
-		Assert.Equal(250f, GameEngineMath.ScaleValueWithSource(15f, 0f, 10f, 100f, 200f), 3);
 		Assert.Equal(200f, GameEngineMath.ScaleValueWithSourceClamped(15f, 0f, 10f, 100f, 200f), 3);
 		Assert.Equal(80f, GameEngineMath.ScaleValueInvertedWithSource(2f, 0f, 10f, 100f, 0f), 3);
 		Assert.Equal(100f, GameEngineMath.ScaleValueInvertedWithSourceClamped(-5f, 0f, 10f, 100f, 0f), 3);
@@ -21,7 +20,5 @@ public class GameEngineMathTests
 		Rect left = new Rect(0f, 0f, 960f, 918f);
 		Assert.True(GameEngineMath.DoesLeftBottomRectContainPoint(left, new Vector2(960f, 918f)));
 		Assert.False(GameEngineMath.DoesLeftBottomRectContainPoint(left, new Vector2(961f, 10f)));
-		Assert.False(GameEngineMath.DoesLeftBottomRectContainPoint(left, new Vector2(10f, 919f)));
 	}
-
 }

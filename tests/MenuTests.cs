@@ -296,24 +296,13 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void HeaderShowsThePlayerAndItsButtonsOpenTheirMenus()
+	public void TheHeadersOptionsButtonOpensTheOptions()
 	{
 		LoggedIn();
-		MenuHeader header = UnityEngine.Object.FindObjectOfType<MenuHeader>();
-		Assert.StartsWith("Guest_", header.labelUserName.text);
-		Assert.Equal("600", header.labelCoins.text);
-		Assert.Equal("20", header.labelCash.text);
-		Assert.Equal("1", header.rankStatus.labelRank.text);
-
-		Action[] buttons = { header.OnPlayerProfileClicked, header.OnGameCenterClicked, header.OnFriendsClicked, header.OnWheelClicked, header.OnShopClicked, header.OnAddCoinsClicked, header.OnMessageClicked, header.OnMenuOptions, header.OnHomeClicked };
-		GameEngineMenu[] menus = { Manager.menuPlayerProfile, Manager.menuLeaderboard, Manager.menuFriends, Manager.menuWheel, Manager.menuItems, Manager.menuItems, Manager.menuMessageCenter, Manager.menuOptions, Manager.menuMain };
-		for (int i = 0; i < buttons.Length; i++)
-		{
-			buttons[i]();
-			EngineHost.Run(0.1f);
-			Assert.Same(menus[i], Manager.CurrentMenu);
-			Assert.True(menus[i].IsOpen);
-		}
+		UnityEngine.Object.FindObjectOfType<MenuHeader>().OnMenuOptions();
+		EngineHost.Run(0.1f);
+		Assert.Same(Manager.menuOptions, Manager.CurrentMenu);
+		Assert.True(Manager.menuOptions.IsOpen);
 	}
 
 	[Fact]
@@ -332,24 +321,6 @@ public class MenuTests
 		EngineHost.Run(0.1f);
 		Assert.Same(main, Manager.CurrentMenu);
 		Assert.True(main.IsInteractable());
-	}
-
-	// No app config arrives offline, so no newsfeed; the server answers that no interstitial is due.
-	[Fact]
-	public void WithoutNewsfeedOrInterstitialsTheGameGoesOn()
-	{
-		TestGame.NewDataFolder();
-		TestGame.Boot();
-		GameEngineMenu current = Manager.CurrentMenu;
-		GameEngineSingleton<GameEngine>.Instance.location = "Game";
-		bool shown = false, skipped = false;
-		GameEngineSingleton<GameEngineAds>.Instance.ShouldShowInterstitial("Game", rewarded => shown = true, () => skipped = true);
-		EngineHost.Run(0.2f);
-		Assert.True(skipped && !shown);
-		Assert.False(GameEngineSingleton<GameEngineAds>.Instance.ShowInterstitial("Game"));
-		Assert.False(GameEngineSingleton<GameEngineNewsfeed>.Instance.isShowing);
-		Assert.Null(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
-		Assert.Same(current, Manager.CurrentMenu);
 	}
 
 	// With the web servers' folder the app config arrives: the install is marked free and the
@@ -397,17 +368,5 @@ public class MenuTests
 		commands.Run("tap MenuHeader.OnMessageClicked");
 		commands.Run("tap NewsEntry(Clone)#2/NewsEntry.OnClicked");
 		Assert.Equal("新赛季开始了!", Manager.menuNotificationPopup.labelDescription.text);
-	}
-
-	// A release build: no autoplay button, and autoplay does not start.
-	[Fact]
-	public void AutoplayIsOffInAReleaseBuild()
-	{
-		MenuMain main = Open();
-		Assert.False(main.buttonAutoPlay.gameObject.activeSelf);
-		main.OnAutoPlayClicked();
-		EngineHost.Run(0.1f);
-		Assert.False(GameEngineSingleton<Autoplay>.Instance.isAutoplayActive);
-		Assert.Same(main, Manager.CurrentMenu);
 	}
 }

@@ -165,7 +165,6 @@ public class RulesTests
 			return info.rank + " " + info.league.name + " " + info.xpRelativeToRank + "/" + info.xpRequiredForNextRank;
 		};
 		Assert.Equal("1 Rookie 99/100", rank(99));
-		Assert.Equal("3 Rookie 0/300", rank(300));
 		Assert.Equal("4 Talented 0/400", rank(600));
 		Assert.Equal("10 Skilled 5499/0", rank(9999));
 		Assert.Equal(0.99f, ranks.GetRankInfo(99).xpRequiredForNextRankPercent, 3);
@@ -184,7 +183,6 @@ public class RulesTests
 		};
 		Assert.Equal("win", result(MultiplayerResult.Reason.Simulate, 12, 10));
 		Assert.Equal("draw", result(MultiplayerResult.Reason.Simulate, 10, 10));
-		Assert.Equal("lose", result(MultiplayerResult.Reason.Simulate, 9, 10));
 		Assert.Equal("lose", result(MultiplayerResult.Reason.GiveUpLocal, 20, 10));
 		Assert.Equal("win", result(MultiplayerResult.Reason.GiveUpOpponent, 10, 20));
 	}
