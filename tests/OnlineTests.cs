@@ -369,10 +369,16 @@ public class OnlineTests
 		{
 			Player();
 			Match(Events());
+			// The opponent's skater plays along in this process without an exception.
+			StringWriter log = new StringWriter();
+			TextWriter stderr = Console.Error;
+			Console.SetError(log);
 			Level().OnStartClicked();
 			List<string> chats = GameEngineSingleton<GameProfile>.Instance.chatDefinitions.Select(c => c.text).ToList();
 			SpeechBubble bubble = Global.global.hud.playerInfoOpponent.speechBubble;
 			Until(() => bubble.panelBubble.gameObject.activeSelf, 20);
+			Console.SetError(stderr);
+			Assert.DoesNotContain("Exception: ", log.ToString());
 			Assert.Contains(bubble.labelText.text, chats);
 
 			// Given up: lost, and the opponent's next taunt comes as a private message.
