@@ -21,8 +21,9 @@ public class OnlineTests
 
 	// The second player's commands: from the main menu to the event's Play (the match search starts
 	// once what a new account's first start shows is closed), its start button, giving up.
-	const string ToMatch = "wait 3\ntap MenuMain.OnPlayClicked\nwait 0.5\ntap OnlineChallenges/MenuButtonGameMode.OnClicked\nwait 0.5\n" +
-		"tap MenuOnlineChallenges.OnNextClicked\nwait 1\ntap MenuOnlineChallenges.OnNextClicked\n";
+	const string ToEvents = "wait 3\ntap MenuMain.OnPlayClicked\nwait 0.5\ntap OnlineChallenges/MenuButtonGameMode.OnClicked\nwait 0.5\n" +
+		"tap MenuOnlineChallenges.OnNextClicked\nwait 1\n";
+	const string ToMatch = ToEvents + "tap MenuOnlineChallenges.OnNextClicked\n";
 	const string Dismiss = "tap MenuRewardPopup.OnActionClicked\ntap MenuNotificationPopup.OnBackClicked\nwait 1.1\n";
 	const string Start = "tap MenuPrepare.OnStartClicked\nwait 1\n";
 	const string GiveUp = "tap HUD.OnPauseClicked\ntap MenuPause.OnBackToMenuClicked\nwait 1\n";
@@ -237,20 +238,26 @@ public class OnlineTests
 	[Fact]
 	public void DisconnectAfterPlayingLongEnoughRefundsTheFee()
 	{
-		using (new Opponent(ToMatch + Repeat(Dismiss, 5) + Repeat(Start, 40)))
+		using (new Opponent(ToEvents + "tap MenuOnlineChallenges.SelectNextEvent\nwait 1\ntap MenuOnlineChallenges.OnNextClicked\n" + Repeat(Dismiss, 5) + Repeat(Start, 40)))
 		{
 			Player();
 			int coins = Account.userProfile.coins;
-			Match(Events());
+			// Both play the category's second event, with its own fee.
+			MenuOnlineChallenges online = Events();
+			online.selectedEventConfigurationNode.OnNextEventClicked();
+			EngineHost.Run(0.5f);
+			Until(() => online.buttonNext.interactable, 5);
+			Assert.Equal("100", online.selectedEventConfigurationNode.labelFee.text);
+			Match(online);
 			Level().OnStartClicked();
 			Until(() => Global.global.gameSynchronizer.isMatchRunning, 15);
 			EngineHost.Run(31f);
-			Assert.Equal(coins - 50, Account.userProfile.coins);
+			Assert.Equal(coins - 100, Account.userProfile.coins);
 
 			Network.Disconnect();
 			MenuMatchResult result = Result();
 			Assert.True(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.refundableDisconnect);
-			Assert.Equal("归还 50", result.previewOwn.labelCoins.text);
+			Assert.Equal("归还 100", result.previewOwn.labelCoins.text);
 			Assert.Equal(coins, Account.userProfile.coins);
 		}
 	}

@@ -141,7 +141,29 @@ namespace UnityEngine.UI
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public Vector2 velocity { get; set; }
-		public Vector2 normalizedPosition { get; set; } = new Vector2(0f, 1f);
+		// The normalized position is where the content stands in the view (viewport or this rectangle),
+		// per axis: 0 shows its start, 1 its end; setting it moves the content.
+		public Vector2 normalizedPosition
+		{
+			get { return new Vector2(Normalized(0), Normalized(1)); }
+			set { Normalize(0, value.x); Normalize(1, value.y); }
+		}
+		Rect View => (viewport != null ? viewport : (RectTransform)transform).rect;
+		float Normalized(int axis)
+		{
+			if (content == null) return 0f;
+			Rect view = View, c = content.rect;
+			float hidden = c.size[axis] - view.size[axis], min = content.localPosition[axis] + c.min[axis];
+			return hidden <= 0f ? (view.min[axis] > min ? 1f : 0f) : (view.min[axis] - min) / hidden;
+		}
+		void Normalize(int axis, float value)
+		{
+			if (content == null) return;
+			Rect view = View, c = content.rect;
+			Vector3 p = content.localPosition;
+			p[axis] = view.min[axis] - value * (c.size[axis] - view.size[axis]) - c.min[axis];
+			content.localPosition = p;
+		}
 		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
 		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
 
