@@ -232,6 +232,13 @@ public class OnlineTests
 			HistoryEntry row = online.scrollRectHistory.content.GetChild(0).GetComponent<HistoryEntry>();
 			Assert.Equal("胜利", row.textResult.text);
 			Assert.Equal(Network.opponentPlayer.name, row.labelName.text);
+
+			// The league board lists the winner.
+			UnityEngine.Object.FindObjectOfType<MenuHeader>().OnGameCenterClicked();
+			EngineHost.Run(0.5f);
+			Current<MenuLeaderboard>().OnLeagueTournamentClicked();
+			EngineHost.Run(1f);
+			Assert.Equal(Account.userProfile.userDisplayName, Current<MenuLeaderboard>().panelLeaderboard.scrollRect.content.GetChild(0).GetComponent<LeaderboardEntry>().labelName.text);
 		}
 	}
 
@@ -430,15 +437,16 @@ public class OnlineTests
 		UnityEngine.Object.FindObjectOfType<MenuHeader>().OnGameCenterClicked();
 		EngineHost.Run(1f);
 		MenuLeaderboard leaderboard = Current<MenuLeaderboard>();
-		Assert.Equal("#1 奖励 300", leaderboard.labelRank1.text);
+		// A new player's board opens on the tournament of the rookie league.
+		Assert.Equal("#1 奖励 200", leaderboard.labelRank1.text);
 		Assert.StartsWith("重置为 ", leaderboard.labelResetTime.text);
 		Assert.Equal("\nRookie", leaderboard.labelYourLeagueHeader.text);
 
 		leaderboard.OnWeeklyTournamentClicked();
 		EngineHost.Run(1f);
 		Assert.Equal("#1 奖励 1000", leaderboard.labelRank1.text);
-		// The rookie league has no tournament of its own: its tab stays on the weekly one.
-		leaderboard.OnLeagueTournamentClicked();
-		Assert.Same(leaderboard.tournaments.WeeklyTournament, leaderboard.activeTournament);
+		leaderboard.OnDailyTournamentClicked();
+		EngineHost.Run(1f);
+		Assert.Equal("#1 奖励 300", leaderboard.labelRank1.text);
 	}
 }

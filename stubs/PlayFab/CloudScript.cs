@@ -252,6 +252,7 @@ namespace PlayFab
 				t.AddStat(p, (string)t.EventConfiguration((string)a["UniqueEventID"])?["Leaderboard"], pot);
 				t.AddStat(p, (string)Data("Tournaments")?["DailyTournament"]?["StatisticName"], pot);
 				t.AddStat(p, (string)Data("Tournaments")?["WeeklyTournament"]?["StatisticName"], pot);
+				t.AddStat(p, (string)Data("Tournaments")?["League" + (string)a["League"]]?["StatisticName"], pot);
 			}
 			else if (result == 0) t.AddStat(p, "Loses", 1);
 			if ((bool?)a["RefundableDisconnect"] ?? false) { s.ConsecutiveRefunds++; s.TotalRefunds++; }
