@@ -781,7 +781,8 @@ public class MenuMatch : Menu
 	}
 
 	/// <summary>
-	/// A failed join retries the same kind of search. A challenge is not retried here.
+	/// A failed join retries the same kind of search. A challenge whose room is gone counts as
+	/// aborted.
 	/// </summary>
 	public override void OnNetworkRoomJoinFailed(int errorCode)
 	{
@@ -792,6 +793,10 @@ public class MenuMatch : Menu
 		else if (challengeRequest == null)
 		{
 			matchMaker.Start();
+		}
+		else
+		{
+			OnChallengeRequestAborted(challengeRequest);
 		}
 	}
 
@@ -991,7 +996,9 @@ public class MenuMatch : Menu
 
 	public override void OnChallengeRequestAborted(GameEngineChallengeRequest challengeRequest_)
 	{
-		
+		base.OnChallengeRequestAborted(challengeRequest_);
+
+		OnChallengeRequestRejected(challengeRequest_, "Aborted");
 	}
 
 	public override void OnChallengeRequestRejected(GameEngineChallengeRequest challengeRequest_, string reason)

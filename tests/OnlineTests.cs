@@ -332,6 +332,23 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AChallengeAcceptedAfterItsSenderLeftGoesBackToTheEvents()
+	{
+		Player();
+		Events();
+		// A friend's challenge as the chat brings it; the friend has backed out and its room is gone.
+		Dictionary<string, object> data = new Dictionary<string, object> { { "UID", "1" }, { "Fee", 50 }, { "UniqueEventID", "BattleArena_Daily" }, { "UniqueRoomID", "Gone" } };
+		Network.OnReceivedChallengeMessage(new GameEngineChatMessage { dictionary = new Dictionary<string, object> {
+			{ "SenderPlayerID", "FRIEND" }, { "SenderPlayerName", "Friend" }, { "SenderPlayerImage", null }, { "Message", "ChallengeRequest" },
+			{ "Payload", new Dictionary<string, object> { { "ChallengeData", data } } } } });
+		Opened<MenuChallengeRequest>(5).OnAcceptClicked();
+		MenuMatch match = Opened<MenuMatch>(10);
+		Assert.Equal("挑战", match.labelHeaderSmall.text);
+		Until(() => match.playerPreviewNodeOther1vs1.labelName.text == "Aborted", 5);
+		Opened<MenuOnlineChallenges>(5);
+	}
+
+	[Fact]
 	public void FriendsAreAddedByIdListedShownAndRemoved()
 	{
 		string backend = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N") + ".json");
