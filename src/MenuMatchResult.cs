@@ -387,9 +387,10 @@ public class MenuMatchResult : Menu
 				GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Fee :
 				GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize;
 
-			// Per-frame float steps can overshoot the share, so coins is clamped to what this
-			// outcome can pay out: Fee on a draw, Prize otherwise.
-			if(coins > potSpendable )
+			// Per-frame float steps can overshoot or fall short of the share, so coins is clamped to
+			// what this outcome can pay out (Fee on a draw, Prize otherwise) and is exactly that once
+			// the pot is empty.
+			if(coins > potSpendable || potLeft == 0)
 			{
 				coins = potSpendable;
 			}

@@ -168,7 +168,7 @@ public class OnlineTests
 	static MenuMatchResult Result()
 	{
 		MenuMatchResult result = Opened<MenuMatchResult>(20);
-		Until(() => result.timeSinceOpenMenu > 1.5f && result.labelTotalPot.text == "0" && (result.buttonBack.IsActive() || Manager.CurrentMenu is DialogTextAndImage), 10);
+		Until(() => result.timeSinceOpenMenu > 1.5f && result.labelTotalPot.text == "0" && !result.countdownEnabled && (result.buttonBack.IsActive() || Manager.CurrentMenu is DialogTextAndImage), 10);
 		return result;
 	}
 
@@ -207,6 +207,7 @@ public class OnlineTests
 			MenuMatchResult result = Leave("离开");
 			Assert.True(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.win);
 			Assert.Equal("0 (retired)", result.previewOther.labelScore.text);
+			Assert.Equal("100", result.previewOwn.labelCoins.text);
 			Assert.Equal(coins + 50, Account.userProfile.coins);
 
 			// A new player is offered a better board to test (the game's ads always complete at
