@@ -386,6 +386,10 @@ public class OnlineTests
 			entry.buttonRemove.onClick.Invoke();
 			EngineHost.Run(0.5f);
 			Assert.Equal(0, friends.scrollRect.content.childCount);
+			profile.playerID = id;
+			Manager.PushMenu(profile);
+			EngineHost.Run(0.5f);
+			Assert.Equal("添加为好友", profile.labelAddFriends.text);
 		}
 		finally
 		{
