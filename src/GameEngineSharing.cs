@@ -13,7 +13,13 @@ public class GameEngineSharing : GameEngineSingleton<GameEngineSharing>
     
     public void ShareText(string subject,string text)
     {
-        
+        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent");
+        intent.Call<AndroidJavaObject>("setAction", "android.intent.action.SEND");
+        intent.Call<AndroidJavaObject>("setType", "text/plain");
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.SUBJECT", subject);
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.TEXT", text);
+        AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+        activity.Call("startActivity", intent);
     }
 
     /// <summary>

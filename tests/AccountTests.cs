@@ -186,7 +186,7 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void TheProfileShowsTheAccount()
+	public void TheProfileShowsTheAccountAndSharesItsID()
 	{
 		header.OnPlayerProfileClicked();
 		EngineHost.Run(0.5f);
@@ -195,6 +195,8 @@ public class AccountTests : IDisposable
 		Assert.Equal("编号: " + Account.userProfile.userPlayerAccountID, profile.panelProfile.labelPlayerAccountID.text);
 		Assert.Equal("500", profile.panelProfile.labelCoins.text);
 		Assert.True(profile.buttonLinkZendatorID.gameObject.activeSelf);
+		profile.panelProfile.OnShareClicked();
+		Assert.Contains("android.content.Intent.putExtra(android.intent.extra.TEXT, " + Account.userProfile.userPlayerAccountID + ")", AndroidJavaObject.calls);
 	}
 
 	[Fact]

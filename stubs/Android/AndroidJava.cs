@@ -1,4 +1,4 @@
-// Stand-in for the Android device services (UnityEngine.AndroidJavaClass/AndroidJavaObject): there is no Java side, so every call is recorded and answers nothing.
+// Stand-in for the Android device services (UnityEngine.AndroidJavaClass/AndroidJavaObject): there is no Java side, so every call is recorded, logged and answers nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,7 +14,11 @@ namespace UnityEngine
 		public AndroidJavaObject(string className, params object[] args) : this(className) { Record("new", args); }
 		AndroidJavaObject(string path) { this.path = path; }
 
-		void Record(string member, object[] args) { calls.Add(path + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")"); }
+		void Record(string member, object[] args)
+		{
+			calls.Add(path + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")");
+			Debug.Log("AndroidJava: " + calls[calls.Count - 1]);
+		}
 
 		public void Call(string methodName, params object[] args) { Record(methodName, args); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { Record(methodName, args); return default(ReturnType); }
