@@ -172,7 +172,7 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
-	public void TheProfileShowsTheAccount()
+	public void TheProfileShowsTheAccountAndSharesItsID()
 	{
 		header.OnPlayerProfileClicked();
 		EngineHost.Run(0.5f);
@@ -181,6 +181,7 @@ public class AccountTests : IDisposable
 		Assert.Equal("编号: " + Account.userProfile.userPlayerAccountID, profile.panelProfile.labelPlayerAccountID.text);
 		Assert.Equal("500", profile.panelProfile.labelCoins.text);
 		Assert.True(profile.buttonLinkZendatorID.gameObject.activeSelf);
+		Assert.Contains("android.content.Intent.putExtra(android.intent.extra.TEXT, " + Account.userProfile.userPlayerAccountID + ")", TestGame.Log(profile.panelProfile.OnShareClicked));
 	}
 
 	[Fact]

@@ -333,8 +333,7 @@ public class MenuTests
 		Open();
 		Assert.Equal("FREE", GameEngineSingleton<GameEngineStorage>.Instance.plist.getString("InstallType"));
 		GameEngineNewsfeedMenu newsfeed = UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>();
-		newsfeed.OnImageClicked();
-		Assert.Contains("market://details?id=com.example.game", EngineHost.OpenedUrls);
+		Assert.Contains("OpenURL market://details?id=com.example.game", TestGame.Log(newsfeed.OnImageClicked));
 		EngineHost.Run(1.5f);
 		Assert.False(newsfeed.buttonCloseButton.interactable);
 		EngineHost.Run(1.6f);

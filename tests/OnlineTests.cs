@@ -21,8 +21,9 @@ public class OnlineTests
 
 	// The second player's commands: from the main menu to the event's Play (the match search starts
 	// once what a new account's first start shows is closed), its start button, giving up.
-	const string ToMatch = "wait 3\ntap MenuMain.OnPlayClicked\nwait 0.5\ntap OnlineChallenges/MenuButtonGameMode.OnClicked\nwait 0.5\n" +
-		"tap MenuOnlineChallenges.OnNextClicked\nwait 1\ntap MenuOnlineChallenges.OnNextClicked\n";
+	const string ToEvents = "wait 3\ntap MenuMain.OnPlayClicked\nwait 0.5\ntap OnlineChallenges/MenuButtonGameMode.OnClicked\nwait 0.5\n" +
+		"tap MenuOnlineChallenges.OnNextClicked\nwait 1\n";
+	const string ToMatch = ToEvents + "tap MenuOnlineChallenges.OnNextClicked\n";
 	const string Dismiss = "tap MenuRewardPopup.OnActionClicked\ntap MenuNotificationPopup.OnBackClicked\nwait 1.1\n";
 	const string Start = "tap MenuPrepare.OnStartClicked\nwait 1\n";
 	const string GiveUp = "tap HUD.OnPauseClicked\ntap MenuPause.OnBackToMenuClicked\nwait 1\n";
@@ -168,7 +169,7 @@ public class OnlineTests
 	static MenuMatchResult Result()
 	{
 		MenuMatchResult result = Opened<MenuMatchResult>(20);
-		Until(() => result.timeSinceOpenMenu > 1.5f && result.labelTotalPot.text == "0" && (result.buttonBack.IsActive() || Manager.CurrentMenu is DialogTextAndImage), 10);
+		Until(() => result.timeSinceOpenMenu > 1.5f && result.labelTotalPot.text == "0" && !result.countdownEnabled && (result.buttonBack.IsActive() || Manager.CurrentMenu is DialogTextAndImage), 10);
 		return result;
 	}
 
@@ -207,6 +208,7 @@ public class OnlineTests
 			MenuMatchResult result = Leave("离开");
 			Assert.True(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.win);
 			Assert.Equal("0 (retired)", result.previewOther.labelScore.text);
+			Assert.Equal("100", result.previewOwn.labelCoins.text);
 			Assert.Equal(coins + 50, Account.userProfile.coins);
 
 			// A new player is offered a better board to test (the game's ads always complete at
@@ -232,26 +234,39 @@ public class OnlineTests
 			HistoryEntry row = online.scrollRectHistory.content.GetChild(0).GetComponent<HistoryEntry>();
 			Assert.Equal("胜利", row.textResult.text);
 			Assert.Equal(Network.opponentPlayer.name, row.labelName.text);
+
+			// The league board lists the winner.
+			UnityEngine.Object.FindObjectOfType<MenuHeader>().OnGameCenterClicked();
+			EngineHost.Run(0.5f);
+			Current<MenuLeaderboard>().OnLeagueTournamentClicked();
+			EngineHost.Run(1f);
+			Assert.Equal(Account.userProfile.userDisplayName, Current<MenuLeaderboard>().panelLeaderboard.scrollRect.content.GetChild(0).GetComponent<LeaderboardEntry>().labelName.text);
 		}
 	}
 
 	[Fact]
 	public void DisconnectAfterPlayingLongEnoughRefundsTheFee()
 	{
-		using (new Opponent(ToMatch + Repeat(Dismiss, 5) + Repeat(Start, 40)))
+		using (new Opponent(ToEvents + "tap MenuOnlineChallenges.SelectNextEvent\nwait 1\ntap MenuOnlineChallenges.OnNextClicked\n" + Repeat(Dismiss, 5) + Repeat(Start, 40)))
 		{
 			Player();
 			int coins = Account.userProfile.coins;
-			Match(Events());
+			// Both play the category's second event, with its own fee.
+			MenuOnlineChallenges online = Events();
+			online.selectedEventConfigurationNode.OnNextEventClicked();
+			EngineHost.Run(0.5f);
+			Until(() => online.buttonNext.interactable, 5);
+			Assert.Equal("100", online.selectedEventConfigurationNode.labelFee.text);
+			Match(online);
 			Level().OnStartClicked();
 			Until(() => Global.global.gameSynchronizer.isMatchRunning, 15);
 			EngineHost.Run(31f);
-			Assert.Equal(coins - 50, Account.userProfile.coins);
+			Assert.Equal(coins - 100, Account.userProfile.coins);
 
 			Network.Disconnect();
 			MenuMatchResult result = Result();
 			Assert.True(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.refundableDisconnect);
-			Assert.Equal("归还 50", result.previewOwn.labelCoins.text);
+			Assert.Equal("归还 100", result.previewOwn.labelCoins.text);
 			Assert.Equal(coins, Account.userProfile.coins);
 		}
 	}
@@ -319,6 +334,23 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AChallengeAcceptedAfterItsSenderLeftGoesBackToTheEvents()
+	{
+		Player();
+		Events();
+		// A friend's challenge as the chat brings it; the friend has backed out and its room is gone.
+		Dictionary<string, object> data = new Dictionary<string, object> { { "UID", "1" }, { "Fee", 50 }, { "UniqueEventID", "BattleArena_Daily" }, { "UniqueRoomID", "Gone" } };
+		Network.OnReceivedChallengeMessage(new GameEngineChatMessage { dictionary = new Dictionary<string, object> {
+			{ "SenderPlayerID", "FRIEND" }, { "SenderPlayerName", "Friend" }, { "SenderPlayerImage", null }, { "Message", "ChallengeRequest" },
+			{ "Payload", new Dictionary<string, object> { { "ChallengeData", data } } } } });
+		Opened<MenuChallengeRequest>(5).OnAcceptClicked();
+		MenuMatch match = Opened<MenuMatch>(10);
+		Assert.Equal("挑战", match.labelHeaderSmall.text);
+		Until(() => match.playerPreviewNodeOther1vs1.labelName.text == "Aborted", 5);
+		Opened<MenuOnlineChallenges>(5);
+	}
+
+	[Fact]
 	public void FriendsAreAddedByIdListedShownAndRemoved()
 	{
 		string backend = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N") + ".json");
@@ -355,6 +387,10 @@ public class OnlineTests
 			entry.buttonRemove.onClick.Invoke();
 			EngineHost.Run(0.5f);
 			Assert.Equal(0, friends.scrollRect.content.childCount);
+			profile.playerID = id;
+			Manager.PushMenu(profile);
+			EngineHost.Run(0.5f);
+			Assert.Equal("添加为好友", profile.labelAddFriends.text);
 		}
 		finally
 		{
@@ -370,10 +406,15 @@ public class OnlineTests
 		{
 			Player();
 			Match(Events());
-			Level().OnStartClicked();
+			// The opponent's skater plays along in this process without an exception.
+			SpeechBubble bubble = null;
+			Assert.DoesNotContain("Exception: ", TestGame.Log(() =>
+			{
+				Level().OnStartClicked();
+				bubble = Global.global.hud.playerInfoOpponent.speechBubble;
+				Until(() => bubble.panelBubble.gameObject.activeSelf, 20);
+			}));
 			List<string> chats = GameEngineSingleton<GameProfile>.Instance.chatDefinitions.Select(c => c.text).ToList();
-			SpeechBubble bubble = Global.global.hud.playerInfoOpponent.speechBubble;
-			Until(() => bubble.panelBubble.gameObject.activeSelf, 20);
 			Assert.Contains(bubble.labelText.text, chats);
 
 			// Given up: lost, and the opponent's next taunt comes as a private message.
@@ -418,15 +459,16 @@ public class OnlineTests
 		UnityEngine.Object.FindObjectOfType<MenuHeader>().OnGameCenterClicked();
 		EngineHost.Run(1f);
 		MenuLeaderboard leaderboard = Current<MenuLeaderboard>();
-		Assert.Equal("#1 奖励 300", leaderboard.labelRank1.text);
+		// A new player's board opens on the tournament of the rookie league.
+		Assert.Equal("#1 奖励 200", leaderboard.labelRank1.text);
 		Assert.StartsWith("重置为 ", leaderboard.labelResetTime.text);
 		Assert.Equal("\nRookie", leaderboard.labelYourLeagueHeader.text);
 
 		leaderboard.OnWeeklyTournamentClicked();
 		EngineHost.Run(1f);
 		Assert.Equal("#1 奖励 1000", leaderboard.labelRank1.text);
-		// The rookie league has no tournament of its own: its tab stays on the weekly one.
-		leaderboard.OnLeagueTournamentClicked();
-		Assert.Same(leaderboard.tournaments.WeeklyTournament, leaderboard.activeTournament);
+		leaderboard.OnDailyTournamentClicked();
+		EngineHost.Run(1f);
+		Assert.Equal("#1 奖励 300", leaderboard.labelRank1.text);
 	}
 }

@@ -28,4 +28,21 @@ public static class TestGame
 		SceneManager.LoadScene("Menu");
 		EngineHost.Run(seconds);
 	}
+
+	// What the engine logs (to standard error) while the action runs.
+	public static string Log(Action action)
+	{
+		TextWriter stderr = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+		return log.ToString();
+	}
 }
