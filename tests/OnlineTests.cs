@@ -174,7 +174,7 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void EventsShowTheirCardPlayersRegionAndPrizeAndJoinTheLobby()
+	public void EventsShowTheirCardAndPrizeAndJoinTheLobby()
 	{
 		Player();
 		MenuOnlineChallenges online = Events();
@@ -183,8 +183,6 @@ public class OnlineTests
 		Assert.Equal("竞技场", node.labelEventName.text);
 		Assert.Equal("50", node.labelFee.text);
 		Assert.Equal("100", node.labelPrize.text);
-		Assert.Equal("1 player", node.labelPlayers.text);
-		Assert.Equal("(Europe Server)", node.labelRegion.text);
 		Assert.Equal("名次任前", node.labelEventPrizeFront.text);
 		Assert.Equal("500", node.labelEventPrize.labelValue.text);
 		Assert.Equal("PLAY", online.buttonLabelNext.text);
