@@ -36,7 +36,6 @@ namespace UnityEngine.Purchasing
 		}
 		public ProductDefinition definition { get; }
 		public ProductMetadata metadata { get; }
-		public bool availableToPurchase => true;
 		public bool hasReceipt => receipt != null;
 		public string receipt { get; }
 	}
@@ -44,7 +43,6 @@ namespace UnityEngine.Purchasing
 	public class ProductCollection
 	{
 		internal readonly List<Product> list = new List<Product>();
-		public Product[] all => list.ToArray();
 		public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
 	}
 
@@ -83,7 +81,6 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
 		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
-		public HashSet<ProductDefinition> products => new HashSet<ProductDefinition>(definitions);
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
 			if (definitions.All(d => d.id != id)) definitions.Add(new ProductDefinition(id, type));

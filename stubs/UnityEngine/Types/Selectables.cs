@@ -43,7 +43,6 @@ namespace UnityEngine.UI
 		public bool interactable { get; set; } = true;
 		public Navigation navigation { get; set; } = Navigation.defaultNavigation;
 		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-		public Graphic targetGraphic { get; set; }
 
 		// Interactable unless a CanvasGroup above says otherwise (up to one that ignores its parents).
 		public virtual bool IsInteractable()
@@ -56,13 +55,6 @@ namespace UnityEngine.UI
 					if (g.ignoreParentGroups) return true;
 				}
 			return true;
-		}
-
-		public virtual void Select()
-		{
-			var es = EventSystem.current;
-			if (es == null || es.alreadySelecting) return;
-			es.SetSelectedGameObject(gameObject);
 		}
 
 		// The best enabled, interactable selectable whose position lies in the given direction.
@@ -119,10 +111,8 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		protected InputField() { }
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		string t = "";
 		public string text

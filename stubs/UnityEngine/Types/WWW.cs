@@ -30,10 +30,7 @@ namespace UnityEngine
 
 		public string url { get; }
 		public string error { get; }
-		public bool isDone => true;
-		public float progress => 1f;
 		public override bool keepWaiting => false;
-		public byte[] bytes => data ?? new byte[0];
 		public string text => data != null ? Encoding.UTF8.GetString(data) : "";
 		public Texture2D texture
 		{
