@@ -89,7 +89,6 @@ namespace UnityEngine.EventSystems
 	}
 
 	public interface IEventSystemHandler { }
-	public interface IPointerClickHandler : IEventSystemHandler { }
 	public interface IBeginDragHandler : IEventSystemHandler { }
 	public interface IDragHandler : IEventSystemHandler { }
 	public interface IEndDragHandler : IEventSystemHandler { }

@@ -98,14 +98,13 @@ namespace UnityEngine.UI
 		protected override void OnDisable() { allSelectables.Remove(this); }
 	}
 
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, ISubmitHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		protected Button() { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
 		void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
-		public virtual void OnPointerClick(PointerEventData eventData) => Press();
 		public virtual void OnSubmit(BaseEventData eventData) => Press();
 	}
 
