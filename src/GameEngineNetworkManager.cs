@@ -164,6 +164,13 @@ public abstract class GameEngineNetworkManager<T>: GameEngineSingleton<T>, IChat
 		return chatFriend;
 	}
 
+	public virtual void RemoveChatFriend(string userID) {
+		chatFriends.Remove(GetChatFriend(userID));
+		if(chatClient != null) {
+			chatClient.RemoveFriends(new string[] {userID});
+		}
+	}
+
 	public virtual GameEngineChatFriend GetChatFriend(string userID) {
 		foreach (GameEngineChatFriend chatFriend in chatFriends) {
 			if(chatFriend.userID == userID) {

@@ -91,7 +91,7 @@ public class MenuFriends : Menu {
 							GameEngineSingleton<PlayerAccount>.Instance.RemoveFriend(entry.playerID,
 								() => {
 									HideSpinner();
-									GameEngineSingleton<NetworkManager>.Instance.chatFriends.Remove(entry.chatFriend);
+									GameEngineSingleton<NetworkManager>.Instance.RemoveChatFriend(entry.playerID);
 									
 									Rebuild();
 								},

@@ -122,6 +122,19 @@ public class OnlineTests
 		}
 	}
 
+	// The friends menu from the header, with that player added by name.
+	static MenuFriends AddFriend(string name)
+	{
+		UnityEngine.Object.FindObjectOfType<MenuHeader>().OnFriendsClicked();
+		EngineHost.Run(0.5f);
+		MenuFriends friends = Current<MenuFriends>();
+		friends.OnAddNewFriend();
+		friends.inputUsername.text = name.Substring("Guest_".Length);
+		friends.OnAddNewFriendSearch();
+		EngineHost.Run(0.5f);
+		return friends;
+	}
+
 	// Play, the online card, past the welcome panel into the first category, its lobby joined.
 	static MenuOnlineChallenges Events()
 	{
@@ -186,6 +199,28 @@ public class OnlineTests
 		Assert.Equal("名次任前", node.labelEventPrizeFront.text);
 		Assert.Equal("500", node.labelEventPrize.labelValue.text);
 		Assert.Equal("PLAY", online.buttonLabelNext.text);
+		Assert.Equal("BattleArena_Daily", PhotonNetwork.lobby.Name);
+	}
+
+	[Fact]
+	public void TheDailyEventsReopenOnTheEventLastPlayed()
+	{
+		Player();
+		MenuOnlineChallenges online = Events();
+		// The second event, then the first, each played and left in the search: the events reopen on it.
+		online.selectedEventConfigurationNode.OnNextEventClicked();
+		EngineHost.Run(0.5f);
+		foreach (string fee in new[] { "100", "50" })
+		{
+			Until(() => online.buttonNext.interactable, 5);
+			online.OnNextClicked();
+			Opened<MenuMatch>(5).OnBackClicked();
+			Opened<MenuOnlineChallenges>(5);
+			Until(() => online.buttonNext.interactable, 5);
+			Assert.Equal(fee, online.selectedEventConfigurationNode.labelFee.text);
+			online.selectedEventConfigurationNode.OnPrevEventClicked();
+			EngineHost.Run(0.5f);
+		}
 		Assert.Equal("BattleArena_Daily", PhotonNetwork.lobby.Name);
 	}
 
@@ -303,14 +338,7 @@ public class OnlineTests
 			string name = friend.Shown("labelUserName");
 			Environment.SetEnvironmentVariable("PLAYFAB_STATE_FILE", backend);
 			Player();
-			UnityEngine.Object.FindObjectOfType<MenuHeader>().OnFriendsClicked();
-			EngineHost.Run(0.5f);
-			MenuFriends friends = Current<MenuFriends>();
-			friends.OnAddNewFriend();
-			friends.inputUsername.text = name.Substring("Guest_".Length);
-			friends.OnAddNewFriendSearch();
-			EngineHost.Run(0.5f);
-			friends.OnBackClicked();
+			AddFriend(name).OnBackClicked();
 			EngineHost.Run(0.5f);
 
 			MenuOnlineChallenges online = Events();
@@ -393,6 +421,44 @@ public class OnlineTests
 		finally
 		{
 			Environment.SetEnvironmentVariable("PLAYFAB_STATE_FILE", null);
+		}
+	}
+
+	[Fact]
+	public void ARemovedFriendMetInAMatchIsNoFriendAgain()
+	{
+		string backend = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N") + ".json");
+		using (Opponent friend = new Opponent("wait 3\nshow\nwait 12\n" + ToMatch + Repeat(Dismiss, 5) + Repeat(Start, 6) + Repeat(GiveUp, 30), backend))
+		{
+			Until(() => friend.Shown("labelUserName") != null, 15);
+			Environment.SetEnvironmentVariable("PLAYFAB_STATE_FILE", backend);
+			Player();
+			// The other player added and removed before they meet: the chat no longer counts them a friend.
+			MenuFriends friends = AddFriend(friend.Shown("labelUserName"));
+			friends.scrollRect.content.GetComponentInChildren<FriendEntry>().buttonRemove.onClick.Invoke();
+			EngineHost.Run(0.5f);
+			friends.OnBackClicked();
+			EngineHost.Run(0.5f);
+
+			Match(Events());
+			Level().OnStartClicked();
+			Until(() => Network.opponentPlayer.leftGame, 40);
+			MenuMatchResult result = Leave("离开");
+			Assert.True(result.previewOther.buttonAddFriend.IsActive());
+
+			// The opponent's profile from the event's history.
+			Until(() => Manager.CurrentMenu is DialogTextAndImage, 5);
+			Current<DialogTextAndImage>().OnLeftButtonClicked();
+			Until(() => result.buttonBack.IsActive(), 10);
+			result.OnBackClicked();
+			EngineHost.Run(0.5f);
+			MenuOnlineChallenges online = Current<MenuOnlineChallenges>();
+			online.OnHistoryClicked();
+			Until(() => !online.textHistory.gameObject.activeSelf, 5);
+			online.scrollRectHistory.content.GetChild(0).GetComponent<HistoryEntry>().buttonViewProfile.onClick.Invoke();
+			MenuPlayerProfilePopup profile = Opened<MenuPlayerProfilePopup>(5);
+			Until(() => profile.labelAddFriends.text != "", 5);
+			Assert.Equal("添加为好友", profile.labelAddFriends.text);
 		}
 	}
 

@@ -93,6 +93,8 @@ namespace ExitGames.Client.Photon.Chat
 
 		public bool AddFriends(string[] friends) => Send(new JObject { ["op"] = "friends", ["users"] = new JArray(friends) });
 
+		public bool RemoveFriends(string[] friends) => Send(new JObject { ["op"] = "unfriend", ["users"] = new JArray(friends) });
+
 		public bool SetOnlineStatus(int status, object message) => Send(new JObject { ["op"] = "status", ["status"] = status, ["msg"] = RelayWire.Enc(message) });
 
 		public bool SendPrivateMessage(string target, object message, bool encrypt) => Send(new JObject { ["op"] = "pm", ["to"] = target, ["msg"] = RelayWire.Enc(message) });

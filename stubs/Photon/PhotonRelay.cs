@@ -204,6 +204,9 @@ internal static class PhotonRelay
 					if (chatUsers.TryGetValue(f, out fp) && fp.status > 0) then.Add(StatusEvent(fp));
 				}
 				break;
+			case "unfriend":
+				foreach (var f in m["users"].ToObject<string[]>()) p.friends.Remove(f);
+				break;
 			case "status":
 				p.status = (int)m["status"];
 				p.statusMsg = m["msg"];
