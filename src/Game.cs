@@ -500,7 +500,7 @@ public class Game : MonoBehaviour
 
 		foreach (MeshCollider mc in arr)
 		{
-			if (mc.isTrigger && mc.sharedMaterial.name.StartsWith("Domination"))
+			if (mc.isTrigger && mc.sharedMaterial != null && mc.sharedMaterial.name.StartsWith("Domination"))
 			{
 				mc.gameObject.SetActive(false);
 			}
