@@ -91,10 +91,9 @@ public class GameEngine : GameEngineSingleton<GameEngine>
         {
             GameEngineBuildSettings buildSettings = GameEngineBuildSettings.getPrefab();
             _buildConfiguration = buildSettings.GetActiveConfiguration();
-            // This goes through the property getter, which recurses into this method only while
-            // the field is still null, and the inner call returns at once because the null check
-            // at the top fails the same way.
-            if (buildConfiguration == null)
+            // This reads the field directly, so a null result does not re-enter this method
+            // through the property getter.
+            if (_buildConfiguration == null)
             {
                 Debug.LogError("GameEngine: Build error. No configuration active or missing. Built with: '" + buildSettings.activeConfigurationName + "'");
             }
