@@ -6,7 +6,7 @@ public static class GameEngineDictionaryExtensions
 {
 	public static bool TryGetValue<T>(this Dictionary<string, object> dict, string key, out T value)
 	{
-		if (dict != null && dict.ContainsKey(key))
+		if (dict != null && dict.ContainsKey(key) && dict[key] != null)
 		{
 			// An exact runtime type match is cast directly. Otherwise Convert.ChangeType is tried,
 			// so a stored long 5 reads as int 5.
