@@ -58,9 +58,13 @@ public class GameEngineDownload : GameEngineSingleton<GameEngineDownload> {
 
         if (!noCache)
         {
-            // The cache is keyed by file name alone, so different URLs ending in the same name
-            // share one cache file.
-            string fileName = Path.GetFileName (url);
+            // The cache is keyed by a hash of the full URL followed by its file name, so different
+            // URLs ending in the same name get their own cache files.
+            string fileName;
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                fileName = BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(url))).Replace("-", "") + "_" + Path.GetFileName (url);
+            }
 
             string persistentFolder = System.IO.Path.Combine(Application.persistentDataPath, "GameEngineDownloadCache");
             cachePath = System.IO.Path.Combine(persistentFolder, fileName);
