@@ -73,7 +73,8 @@ public class GameEngineFixedRandom
         from  *= 10000;
         to  *= 10000;
 
-        int value = Random ((int)from, (int)to);
+        int span = (int)to - (int)from;
+        int value = span < 32768 ? Random ((int)from, (int)to) : (int)from + (int)((long)Random () * span / 32767);
 
         return value * 0.0001f;
     }
