@@ -124,11 +124,11 @@ public class GameEngineKeyHandler : MonoBehaviour
 
 			if(onlyIfMenuIsTopLevel == true)
 			{
-				// With no parent menu, the key only fires while no menu is current; this branch
-				// reads menuManager without a null check.
+				// With no parent menu, the key only fires while no menu is current; a missing
+				// menu manager counts as no current menu.
 				if(((menu != null) && (menuManager != null) && (menuManager.CurrentMenu != menu))
 				|| (GameEngineSingleton<GameEngineNewsfeed>.Instance.isShowing == true)
-				|| ((menu == null) && (menuManager.CurrentMenu != null))
+				|| ((menu == null) && (menuManager != null) && (menuManager.CurrentMenu != null))
 				// only for snap scroll view (top snap view after menu switch)
 				|| ((snapScrollView != null) && ((snapScrollView.selectedTransform != onlyIfPanelIsSelected) || (snapScrollViewSelectable.interactable == false) || (GameEngineSingleton<GameEngineInput>.Instance.IsObjectSelected(snapScrollView.gameObject, false) == false))))
 					return;
