@@ -197,12 +197,13 @@ public class GameEngineMisc : MonoBehaviour
             return null;
         }
 
+        var scaled = texture;
+
         try
         {
             const int iterations = 10;
             var w = texture.width;
             var h = texture.height;
-            var scaled = texture;
 
             var scaleIndex = 0;
 
@@ -237,7 +238,14 @@ public class GameEngineMisc : MonoBehaviour
                     // unchanged.
                     if (scaleIndex == 1)
                     {
-                        scaled = Instantiate(scaled);
+                        var copy = Instantiate(scaled);
+
+                        if (scaled != texture)
+                        {
+                            Destroy(scaled);
+                        }
+
+                        scaled = copy;
                     }
 
                     if (scaleIndex == iterations)
@@ -263,6 +271,13 @@ public class GameEngineMisc : MonoBehaviour
         {
             Debug.LogError("GameEngineMisc: TextureToString failed with " + e);
             return null;
+        }
+        finally
+        {
+            if (scaled != texture)
+            {
+                Destroy(scaled);
+            }
         }
     }
 
