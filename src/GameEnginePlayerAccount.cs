@@ -352,6 +352,11 @@ public abstract class GameEnginePlayerAccount<T>: GameEngineSingleton<T> where T
         error.playFabError = _error;
         error.errorMessage = errorStr;
 
+        if (_error.Error == PlayFabErrorCode.InvalidSessionTicket)
+        {
+            invalidSession = true;
+        }
+
         HandleError(error);
 
         return error;
@@ -652,7 +657,6 @@ public abstract class GameEnginePlayerAccount<T>: GameEngineSingleton<T> where T
 
         if (!arguments.ContainsKey("GameVersion"))
         {
-            GameEngine.buildConfiguration.gameVersion = "2.3.4"; 
             arguments.Add("GameVersion", GameEngine.buildConfiguration.gameVersion.ToString());
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -200,6 +201,14 @@ public class OnlineTests
 		Assert.Equal("500", node.labelEventPrize.labelValue.text);
 		Assert.Equal("PLAY", online.buttonLabelNext.text);
 		Assert.Equal("BattleArena_Daily", PhotonNetwork.lobby.Name);
+
+		// The server forgets the session, as when its ticket expires: Play fails, and the game logs
+		// in again from the main menu.
+		string state = Path.Combine(Application.persistentDataPath, "playfab.json");
+		File.WriteAllText(state, Regex.Replace(File.ReadAllText(state), "\"Sessions\": \\{[^}]*\\}", "\"Sessions\": {}"));
+		online.OnNextClicked();
+		Opened<MenuMain>(5);
+		Until(() => Account.IsUserLoggedIn() && !Account.IsSessionInValid(), 10);
 	}
 
 	[Fact]
