@@ -341,7 +341,7 @@ public class GameEnginePlayerAccountTitleDataEventCollection
 
 	public void SetLastPlayedResetTime()
 	{
-		if (this.HasResetTime())
+		if (this.HasResetTime() && this.ResetNext.HasValue)
 		{
 			// Stored in UTC so the comparison in IsNewerThanLastPlayedResetTime matches ResetNext.
 			GameEngineSingleton<GameEngineStorage>.Instance.plist.setDate("EventCollectionLastPlayedResetTime_" + this.Name, this.ResetNext.Value.ToUniversalTime());
