@@ -72,6 +72,9 @@ public class GameEngineRewardedCanvas : MonoBehaviour
         Destroy(gameObject);
 
         GameEngineInput.Instance.selectedGameObject = lastSelectedGameObject;
-        GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>().interactable = wasInteractable;
+        if (GameEngineMenuManager.menuManager != null && GameEngineMenuManager.menuManager.CurrentMenu != null && GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>() != null)
+        {
+            GameEngineMenuManager.menuManager.CurrentMenu.GetComponent<CanvasGroup>().interactable = wasInteractable;
+        }
     }
 }
