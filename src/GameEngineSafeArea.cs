@@ -1,16 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Gives the full screen rectangle in a 1136×640 reference space.
+/// Gives the screen safe-area rectangle in a 1136×640 reference space.
 /// </summary>
 public class GameEngineSafeArea
 {
     public static Rect GetSafeArea()
     {
-        float x = 0;
-        float y = 0;
-        float w = Screen.width;
-        float h = Screen.height;
+        float x = Screen.safeArea.x;
+        float y = Screen.safeArea.y;
+        float w = Screen.safeArea.width;
+        float h = Screen.safeArea.height;
 
         // Scales pixel values into reference units; a 2272-pixel-wide screen maps width 2272 to
         // 1136.

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public static int width { get; internal set; } = 1920;
 		public static int height { get; internal set; } = 1080;
 		public static float dpi { get; internal set; } = 320f;
+		public static Rect safeArea => new Rect(0, 0, width, height);
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
