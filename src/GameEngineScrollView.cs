@@ -417,7 +417,7 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
         }
         else
         {
-            lerpTarget.x = rect.center.x - contentRectTransform.rect.width / 2;
+            lerpTarget.x = contentRectTransform.rect.width / 2 - rect.center.x;
             if (lerpTarget.x < 0 - (contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2)
             {
                 lerpTarget.x = 0 - (contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2;
@@ -438,7 +438,7 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
         }
         else
         {
-            center = contentRectTransform.anchoredPosition.x+ contentRectTransform.rect.width / 2;
+            center = contentRectTransform.rect.width / 2 - contentRectTransform.anchoredPosition.x;
         }
 
         foreach (RectTransform child in (Transform)scrollRect.content)
