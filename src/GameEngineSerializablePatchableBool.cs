@@ -20,10 +20,11 @@ public class GameEngineSerializablePatchableBool
         get
         {
             // The first read subscribes for later downloads and resolves at once; before any patch
-            // plist exists the value stays false.
+            // plist exists the value stays defaultValue.
             if (!initialized)
             {
                 initialized = true;
+                _value = defaultValue;
                 GameEnginePatch.patchDownloadedDelegate+=OnPatchDownloaded;
                 OnPatchDownloaded();
             }
