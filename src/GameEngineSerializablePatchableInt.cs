@@ -22,11 +22,12 @@ public class GameEngineSerializablePatchableInt
     {
         get
         {
-            // The first read subscribes to downloads; with no plist yet it returns 0 instead of
+            // The first read subscribes to downloads; with no plist yet it returns
             // defaultValue.
             if (!initialized)
             {
                 initialized = true;
+                _value = defaultValue;
                 GameEnginePatch.patchDownloadedDelegate+=OnPatchDownloaded;
                 OnPatchDownloaded();
             }
