@@ -246,17 +246,17 @@ public class GameEngineShopPanel : MonoBehaviour {
 				}
 
 				for (int i = 0; i < category.Count; i++) {
-					// Rows are four items wide here whatever gridColumns holds; up and down move
-					// by four, clamped to the first and last item of the category.
-					scrollView.SetNavigationUp (category [i].transform, category [Math.Max (0, i - 4)].GetFocusable (false));
-					scrollView.SetNavigationDown (category [i].transform, category [Math.Min (category.Count - 1, i + 4)].GetFocusable (false));
+					// Rows are gridColumns items wide; up and down move by gridColumns,
+					// clamped to the first and last item of the category.
+					scrollView.SetNavigationUp (category [i].transform, category [Math.Max (0, i - gridColumns)].GetFocusable (false));
+					scrollView.SetNavigationDown (category [i].transform, category [Math.Min (category.Count - 1, i + gridColumns)].GetFocusable (false));
 
-					int row = i % 4;
+					int row = i % gridColumns;
 
-					int rowRight = (i + 1) % 4;
-					// For i = 0, (i - 1) % 4 is -1 in C#, so row 0 never gets a left link and row
-					// ends never get a right link, keeping left and right inside one row.
-					int rowLeft = (i - 1) % 4;
+					int rowRight = (i + 1) % gridColumns;
+					// For i = 0, (i - 1) % gridColumns is -1 in C#, so row 0 never gets a left link
+					// and row ends never get a right link, keeping left and right inside one row.
+					int rowLeft = (i - 1) % gridColumns;
 					if (rowRight > row) {
 						scrollView.SetNavigationRight (category [i].transform, category [Math.Min (category.Count - 1, i + 1)].GetFocusable (false));
 					}
@@ -265,19 +265,19 @@ public class GameEngineShopPanel : MonoBehaviour {
 					}
 				}
 				if (prevCategory != null) {
-					for (int i = 0; i < Math.Min(category.Count, 4); i++) {
+					for (int i = 0; i < Math.Min(category.Count, gridColumns); i++) {
 						// The top row links up to the same column of the previous category's last
-						// row, clamped to its last item. With 6 previous items the last row starts
-						// at 4, so column 3 goes to index 5.
-						scrollView.SetNavigationUp (category [i].transform, prevCategory [Math.Min ((prevCategory.Count-1) / 4 * 4 + i, prevCategory.Count-1)].GetFocusable (false));
+						// row, clamped to its last item. With four columns and 6 previous items the
+						// last row starts at 4, so column 3 goes to index 5.
+						scrollView.SetNavigationUp (category [i].transform, prevCategory [Math.Min ((prevCategory.Count-1) / gridColumns * gridColumns + i, prevCategory.Count-1)].GetFocusable (false));
 					}
 				}
 				if (nextCategory != null) {
-					// Walks only the last row: with 10 items it starts at 8 and stops at 10, and
-					// each column links down to the same column of the next category's first row,
-					// clamped to its last item.
-					for (int i = (category.Count - 1) / 4 * 4; i < Math.Min((category.Count - 1) / 4 * 4 + 4, category.Count); i++) {
-						scrollView.SetNavigationDown (category [i].transform, nextCategory [Math.Min (i - (category.Count - 1) / 4 * 4, nextCategory.Count - 1)].GetFocusable (false));
+					// Walks only the last row: with four columns and 10 items it starts at 8 and stops
+					// at 10, and each column links down to the same column of the next category's
+					// first row, clamped to its last item.
+					for (int i = (category.Count - 1) / gridColumns * gridColumns; i < Math.Min((category.Count - 1) / gridColumns * gridColumns + gridColumns, category.Count); i++) {
+						scrollView.SetNavigationDown (category [i].transform, nextCategory [Math.Min (i - (category.Count - 1) / gridColumns * gridColumns, nextCategory.Count - 1)].GetFocusable (false));
 					}
 
 				}
