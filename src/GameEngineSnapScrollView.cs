@@ -187,7 +187,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		if (itemsVisibleAtOnce == 1) {
 			// Example: 5 items with one visible gives 5 stop positions; never fewer than 1 while
 			// items exist.
-			pages = Mathf.Max(countItems - itemsVisibleAtOnce + 1, 1);
+			pages = Mathf.Max((int)countItems/itemsPerPage - itemsVisibleAtOnce + 1, 1);
 		} else {
 			// Example: 12 items, itemsPerPage 2, 3 visible gives 12/2-3+1 = 4 pages; the division
 			// truncates.
@@ -243,9 +243,9 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		int minVisible = 0;
 		int maxVisible = 0;
 		
-		// Uses the x position even for vertical lists; integer division floors, and an itemSize
+		// Uses the position along the scroll axis; integer division floors, and an itemSize
 		// below 1 truncates to zero and throws.
-		int targetIndex = (int)transform.anchoredPosition.x / (int)itemSize;
+		int targetIndex = (int)Mathf.Abs(horizontal ? transform.anchoredPosition.x : transform.anchoredPosition.y) / (int)itemSize;
 		minVisible = targetIndex - (itemsVisibleAtOnce - 1);
 		if (minVisible < 0)
 			minVisible = 0;
@@ -309,14 +309,14 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 	// scroll node into view on page level (so node must be a direct child of the content editor)
 	public void ScrollToNode( Transform node, bool immediate=false ) {
 		int i = 0;
-		// Counts every child, active or not, so the index can differ from the active-child page
-		// index when some children are inactive.
+		// Counts only active children, so the index matches the active-child page index.
 		foreach (Transform child in contentRectTransform) {
 			if (child == node) {
 				ScrollTo(i, immediate);
 				break;
 			}
-			i++;
+			if (child.gameObject.activeSelf)
+				i++;
 		}
 	}
 	
@@ -429,9 +429,9 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		}
 		if (buttonAxisSelectRightEnabled && GameEngineInput.Instance.GetButtonDown(buttonAxisSelectRight) && GameEngineInput.Instance.IsObjectSelected(gameObject)) { 
 			int page = selectedPage+1;
-			// GetChild throws rather than returning null when page is past the last child, so the
-			// null check does not cover the end of the list.
-			Transform child = contentRectTransform.GetChild(page);
+			// GetActiveChild returns null when page is past the last active child, so the
+			// null check covers the end of the list.
+			Transform child = GetActiveChild(page);
 			if (child != null) {
 				Button buttonMenuItem = child.GetComponent<Button>();
 				if (buttonMenuItem != null) {
