@@ -184,7 +184,11 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage> {
 	void OnApplicationPause(bool pause)  {
 		if( pause ) {
 			// Play time is stored on pause, since mobile apps can be killed without a quit event.
+			lastPlayedSeconds = playedSeconds;
+			startDate = DateTime.Now;
 			Save( true );
+		} else {
+			startDate = DateTime.Now;
 		}
 	}
 	
