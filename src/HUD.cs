@@ -169,7 +169,8 @@ public class HUD : MonoBehaviour {
         GameEngineSingleton<Items>.Instance.onItemUnlockedByReward += OnRewardItemUnlocked;
 
         // Tutorials do not count as games played. Starting one is counted separately below.
-        if (GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition.gameMode != GameMode.Tutorial) {
+        if (GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition == null ||
+            GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition.gameMode != GameMode.Tutorial) {
             GameEngineSingleton<Items>.Instance.AccountForReward(RewardConditionType.GamesPlayed);
         }
 
