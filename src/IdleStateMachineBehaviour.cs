@@ -18,7 +18,7 @@ public class IdleStateMachineBehaviour : StateMachineBehaviour {
       else {
          // Integer Range excludes the upper bound, so the value is a valid index into states. An
          // empty array gives 0.
-         animator.SetInteger(parameterName, UnityEngine.Random.Range(0, states.Length));
+         animator.SetInteger(parameterName, states.Length > 0 ? states[UnityEngine.Random.Range(0, states.Length)] : 0);
       }
    }
 }
