@@ -160,6 +160,8 @@ public class MenuMatchResult : Menu
 		doRefund = GameEngineSingleton<GameProfile>.Instance.multiplayerResult.refundableDisconnect && !GameEngineSingleton<GameProfile>.Instance.refundDisconnectDisabled;
 
 		revengeStarted = false;
+		opponentLeftResult = false;
+		opponentIsFriend = false;
 
 		requestedRevenge = false;
 		opponentRequestedRevenge = false;
