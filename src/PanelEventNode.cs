@@ -320,6 +320,7 @@ public class PanelEventNode : MonoBehaviour
         if (eventConfiguration.Prizes != null && eventConfiguration.Prizes.Count > 0)
         {
             panelEventStats.gameObject.SetActive(true);
+            panelPrize.gameObject.SetActive(true);
 
             // if the user is within range of the prizes show that else show the overall pot winner.
             if (myPosition > 0 && myPosition -1 < eventConfiguration.Prizes.Count)
