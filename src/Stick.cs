@@ -493,6 +493,7 @@ public class Stick : MonoBehaviour {
 		audioImpactBody.PlayOneShot(clipsYell[randomIndex]);
 
 		timeBeforeAllowYell = UnityEngine.Random.Range(2,4);
+		timerLastYell = 0;
 	}
 
 	private bool PlayerStateAllowsYell() {
