@@ -43,6 +43,11 @@ public class SystemCaller : SingletonNoMono<SystemCaller>
     /// </summary>
     public void AndroidExit()
     {
+        if (mJavaObject == null)
+        {
+            Application.Quit();
+            return;
+        }
         mJavaObject.Call("QuitGame");
     }
 
@@ -78,6 +83,11 @@ public class SystemCaller : SingletonNoMono<SystemCaller>
     // 退出游戏
     public void QuitGame()
     {
+        if (mJavaObject == null)
+        {
+            Application.Quit();
+            return;
+        }
         mJavaObject.Call("QuitGame");
     }
     //开启游戏，游戏退出广告
