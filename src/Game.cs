@@ -1439,13 +1439,13 @@ public class Game : MonoBehaviour
 		// the single-direction ones.
 		if (firstUp || firstDown)
 		{
-			TrickDefinition[] arrTricFirstDown =
+			TrickDefinition[] twoStepTricks =
 			{
 				pp.trickDown, pp.trickDownThenDownLeft, pp.trickLeft, pp.trickUpThenUpLeft,
 				pp.trickUp,   pp.trickUpThenUpRight,    pp.trickRight, pp.trickDownThenDownRight
 			};
 
-			if (arrTricFirstDown[(int)joyRdirection].unlocked)
+			if (twoStepTricks[(int)joyRdirection].unlocked)
 			{
 				return joyRdirection;
 			}

@@ -153,8 +153,8 @@ public class GameEngineMenuOfferPopup : Menu
 
 			if (additionalEntries!=null) {
 				foreach (string thisKey in additionalEntries.Keys) {
-					object valu = additionalEntries[thisKey];
-					newAdditionalEntries.Add(thisKey, valu.ToString());
+					object value = additionalEntries[thisKey];
+					newAdditionalEntries.Add(thisKey, value.ToString());
 				}
 			}
 

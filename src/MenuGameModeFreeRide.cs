@@ -62,7 +62,7 @@ public class MenuGameModeFreeRide : Menu
         GameEngineMisc.DestroyChildGameObjects(panelLevelNodes);
         var levelDefinitions = GameEngineSingleton<GameProfile>.Instance.levelDefinitions;
         int rank = GameEngineSingleton<PlayerAccount>.Instance.userProfile.rank;
-        int index2 = 0;
+        int levelIndex = 0;
         string lastPlayedLevelName = GameEngineSingleton<GameProfile>.Instance.GetLastPlayedLevel();
 
         foreach (LevelDefinition levelDefinition in levelDefinitions)
@@ -79,7 +79,7 @@ public class MenuGameModeFreeRide : Menu
                 // null until the scroll view reports a page.
                 if (levelDefinition.levelName == lastPlayedLevelName)
                 {
-                    position = index2;
+                    position = levelIndex;
                     levelSelectedNode = panelLevelNode;
                     levelSelected = levelDefinition;
                 }
@@ -87,7 +87,7 @@ public class MenuGameModeFreeRide : Menu
                 // are locked, and VerifySelection keeps the next button disabled while a locked
                 // node is selected.
                 panelLevelNode.isLocked = rank < levelDefinition.lockRankFreeRide;
-                index2 += 1;
+                levelIndex += 1;
             }
         }
         scrollView.RebuildContent();

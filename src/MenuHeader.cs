@@ -186,14 +186,14 @@ public class MenuHeader : MonoBehaviour
 
     public void UpdateXP()
     {
-        int num = GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp;
+        int xp = GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp;
         // A nonzero forceXPTest replaces the real XP. Zero means the profile value is used.
         if (this.forceXPTest != 0)
         {
-            num = this.forceXPTest;
+            xp = this.forceXPTest;
         }
 
-        var rankInfo = GameEngineSingleton<GameProfile>.Instance.rankDefinition.GetRankInfo(num);
+        var rankInfo = GameEngineSingleton<GameProfile>.Instance.rankDefinition.GetRankInfo(xp);
 
         this.rankStatus.SetRank(rankInfo);
         LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
@@ -256,15 +256,15 @@ public class MenuHeader : MonoBehaviour
 
     public void UpdateTournaments()
     {
-        bool flag = true;
-        bool flag2 = false;
+        bool showTournament = true;
+        bool resetTimeExpired = false;
         // The tournament is picked once and cached. The weekly one wins over the daily one when
         // both are flagged ShowInHeader. This method never sets activeTournament back to null.
         if (this.activeTournament == null)
         {
             if (GameEngineSingleton<PlayerAccount>.Instance.titleData == null || GameEngineSingleton<PlayerAccount>.Instance.titleData.Tournaments == null)
             {
-                flag = false;
+                showTournament = false;
             }
             else if (GameEngineSingleton<PlayerAccount>.Instance.titleData.Tournaments.WeeklyTournament.ShowInHeader)
             {
@@ -278,15 +278,15 @@ public class MenuHeader : MonoBehaviour
         // Covers title data with neither tournament flagged ShowInHeader.
         if (this.activeTournament == null)
         {
-            flag = false;
+            showTournament = false;
         }
-        if (flag)
+        if (showTournament)
         {
             // With no reset time the panel is hidden and no refresh is requested.
             DateTime? resetTime = this.activeTournament.resetTime;
             if (!resetTime.HasValue)
             {
-                flag = false;
+                showTournament = false;
             }
             else
             {
@@ -332,12 +332,12 @@ public class MenuHeader : MonoBehaviour
                     // A reset time at or before now hides the panel below and asks the title data
                     // to recompute reset times. The next periodic call reads resetTime again from
                     // the cached tournament.
-                    flag2 = true;
+                    resetTimeExpired = true;
                 }
                 this.labelTournamentName.text = this.activeTournament.ShortName;
             }
         }
-        if (flag && !flag2)
+        if (showTournament && !resetTimeExpired)
         {
             this.panelTournaments.gameObject.SetActive(true);
         }
@@ -345,7 +345,7 @@ public class MenuHeader : MonoBehaviour
         {
             this.panelTournaments.gameObject.SetActive(false);
         }
-        if (flag2)
+        if (resetTimeExpired)
         {
             GameEngineSingleton<PlayerAccount>.Instance.titleData.UpdateResetTimes();
         }
@@ -643,13 +643,13 @@ public class MenuHeader : MonoBehaviour
                 }
             }
 
-            int num;
-            int num2;
-            if (GameEngineSingleton<PlayerAccount>.Instance.SpinCanSpin(out num2, out num))
+            int premiumSpins;
+            int freeSpins;
+            if (GameEngineSingleton<PlayerAccount>.Instance.SpinCanSpin(out freeSpins, out premiumSpins))
             {
                 this.panelSpinAvailable.gameObject.SetActive(true);
                 // The badge shows the sum of both counts returned by SpinCanSpin.
-                this.labelSpinAvailable.text = string.Empty + (num2 + num);
+                this.labelSpinAvailable.text = string.Empty + (freeSpins + premiumSpins);
             }
             if (GameEngineSingleton<PlayerAccount>.Instance.HasUnreadMessageCenterNotifications())
             {

@@ -29,42 +29,42 @@ public class MenuPause : Menu
 				this.labelBack.text = "* 认输";
 			}
 		}
-		GameProfile instance2 = GameEngineSingleton<GameProfile>.Instance;
-		this.joyUp.text = instance2.trickUp.trickName;
-		this.joyUp.color = ((!instance2.trickUp.unlocked) ? Color.gray : Color.white);
-		this.joyUpRight.text = instance2.trickUpRight.trickName;
-		this.joyUpRight.color = ((!instance2.trickUpRight.unlocked) ? Color.gray : Color.white);
-		this.joyRight.text = instance2.trickRight.trickName;
-		this.joyRight.color = ((!instance2.trickRight.unlocked) ? Color.gray : Color.white);
-		this.joyDownRight.text = instance2.trickDownRight.trickName;
-		this.joyDownRight.color = ((!instance2.trickDownRight.unlocked) ? Color.gray : Color.white);
-		this.joyDown.text = instance2.trickDown.trickName;
-		this.joyDown.color = ((!instance2.trickDown.unlocked) ? Color.gray : Color.white);
-		this.joyDownLeft.text = instance2.trickDownLeft.trickName;
-		this.joyDownLeft.color = ((!instance2.trickDownLeft.unlocked) ? Color.gray : Color.white);
-		this.joyLeft.text = instance2.trickLeft.trickName;
-		this.joyLeft.color = ((!instance2.trickLeft.unlocked) ? Color.gray : Color.white);
-		this.joyUpLeft.text = instance2.trickUpLeft.trickName;
-		this.joyUpLeft.color = ((!instance2.trickUpLeft.unlocked) ? Color.gray : Color.white);
-		if (instance2.trickUpThenUpLeft != null)
+		GameProfile profile = GameEngineSingleton<GameProfile>.Instance;
+		this.joyUp.text = profile.trickUp.trickName;
+		this.joyUp.color = ((!profile.trickUp.unlocked) ? Color.gray : Color.white);
+		this.joyUpRight.text = profile.trickUpRight.trickName;
+		this.joyUpRight.color = ((!profile.trickUpRight.unlocked) ? Color.gray : Color.white);
+		this.joyRight.text = profile.trickRight.trickName;
+		this.joyRight.color = ((!profile.trickRight.unlocked) ? Color.gray : Color.white);
+		this.joyDownRight.text = profile.trickDownRight.trickName;
+		this.joyDownRight.color = ((!profile.trickDownRight.unlocked) ? Color.gray : Color.white);
+		this.joyDown.text = profile.trickDown.trickName;
+		this.joyDown.color = ((!profile.trickDown.unlocked) ? Color.gray : Color.white);
+		this.joyDownLeft.text = profile.trickDownLeft.trickName;
+		this.joyDownLeft.color = ((!profile.trickDownLeft.unlocked) ? Color.gray : Color.white);
+		this.joyLeft.text = profile.trickLeft.trickName;
+		this.joyLeft.color = ((!profile.trickLeft.unlocked) ? Color.gray : Color.white);
+		this.joyUpLeft.text = profile.trickUpLeft.trickName;
+		this.joyUpLeft.color = ((!profile.trickUpLeft.unlocked) ? Color.gray : Color.white);
+		if (profile.trickUpThenUpLeft != null)
 		{
-			this.joyUpThenUpLeft.text = instance2.trickUpThenUpLeft.trickName;
-			this.joyUpThenUpLeft.color = ((!instance2.trickUpThenUpLeft.unlocked) ? Color.gray : Color.white);
+			this.joyUpThenUpLeft.text = profile.trickUpThenUpLeft.trickName;
+			this.joyUpThenUpLeft.color = ((!profile.trickUpThenUpLeft.unlocked) ? Color.gray : Color.white);
 		}
-		if (instance2.trickUpThenUpRight != null)
+		if (profile.trickUpThenUpRight != null)
 		{
-			this.joyUpThenUpRight.text = instance2.trickUpThenUpRight.trickName;
-			this.joyUpThenUpRight.color = ((!instance2.trickUpThenUpRight.unlocked) ? Color.gray : Color.white);
+			this.joyUpThenUpRight.text = profile.trickUpThenUpRight.trickName;
+			this.joyUpThenUpRight.color = ((!profile.trickUpThenUpRight.unlocked) ? Color.gray : Color.white);
 		}
-		if (instance2.trickDownThenDownLeft != null)
+		if (profile.trickDownThenDownLeft != null)
 		{
-			this.joyDownThenDownLeft.text = instance2.trickDownThenDownLeft.trickName;
-			this.joyDownThenDownLeft.color = ((!instance2.trickDownThenDownLeft.unlocked) ? Color.gray : Color.white);
+			this.joyDownThenDownLeft.text = profile.trickDownThenDownLeft.trickName;
+			this.joyDownThenDownLeft.color = ((!profile.trickDownThenDownLeft.unlocked) ? Color.gray : Color.white);
 		}
-		if (instance2.trickDownThenDownRight != null)
+		if (profile.trickDownThenDownRight != null)
 		{
-			this.joyDownThenDownRight.text = instance2.trickDownThenDownRight.trickName;
-			this.joyDownThenDownRight.color = ((!instance2.trickDownThenDownRight.unlocked) ? Color.gray : Color.white);
+			this.joyDownThenDownRight.text = profile.trickDownThenDownRight.trickName;
+			this.joyDownThenDownRight.color = ((!profile.trickDownThenDownRight.unlocked) ? Color.gray : Color.white);
 		}
 		Global.@global.hud.buttonPause.interactable = false;
 	}
