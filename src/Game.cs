@@ -1542,7 +1542,7 @@ public class Game : MonoBehaviour
 			int bonusCount;
 			// Must run after TrickTextAllTricksEnd and before the score is sent, because it clears
 			// the one-jump list and reads the sequence built during the combo.
-			int bonusPoints = CalcVarationBonus((int)trickPoints, out bonusCount);
+			int bonusPoints = CalcVarationBonus(trickPoints, out bonusCount);
 
 			if (gameSynchronizer.GetPlayerState(skater.photonView) == PlayerState.MultiplayerMine)
 			{
@@ -1563,18 +1563,18 @@ public class Game : MonoBehaviour
 					//Encrypted
 					score.Value += bonusPoints;
 				}
-				VariationBonusText(bonusCount, (int)bonusPoints);
+				VariationBonusText(bonusCount, bonusPoints);
 				trickPoints += bonusPoints;
 			}
 
 			if (!isTutor && !isTimeOver)
 			{
-				PlayScoreEffect((int)trickPoints);
+				PlayScoreEffect(trickPoints);
 			}
 
 			if (isTakeOver)
 			{
-				CheckDomination((int)trickPoints);
+				CheckDomination(trickPoints);
 			}
 			else if (!isTimeOver)
 			{
@@ -2111,7 +2111,7 @@ public class Game : MonoBehaviour
 		}
 
 		// for next trick 180 degree
-		trickRotation = rotationUpdate = (int)(rotationSinceJump + 45) / 180 * 180;
+		trickRotation = rotationUpdate = (rotationSinceJump + 45) / 180 * 180;
 		currentTrick = null;
 		audioSourceScore.Stop();
 	}

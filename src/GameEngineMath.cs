@@ -6,8 +6,6 @@ public class GameEngineMath : MonoBehaviour {
 	/// 0..10 to 100..200 gives 150. Equal sourceMin and sourceMax divide by zero.
 	/// </summary>
 	public static float ScaleValueWithSource(float sourceVal, float sourceMin, float sourceMax, float outputMin, float outputMax) {
-		float computedResult = 0.0f;
-		
 		float sourceSpan = sourceMax - sourceMin;
 		
 		float outputSpan = outputMax - outputMin;
@@ -17,9 +15,7 @@ public class GameEngineMath : MonoBehaviour {
 		float sourceDistanceFromMin = sourceVal - sourceMin;
 		
 		// Apply on source.
-		computedResult = outputMin + valueScaled * sourceDistanceFromMin;
-		
-		return computedResult;
+		return outputMin + valueScaled * sourceDistanceFromMin;
 	}
 	
 	/// <summary>
@@ -27,8 +23,6 @@ public class GameEngineMath : MonoBehaviour {
 	/// 100..200 gives 200. Mathf.Clamp expects sourceMin not to be above sourceMax.
 	/// </summary>
 	public static float ScaleValueWithSourceClamped(float sourceVal, float sourceMin, float sourceMax, float outputMin, float outputMax) {
-		float computedResult = 0.0f;
-		
 		// Clamp Value to Limits.
 		sourceVal = Mathf.Clamp(sourceVal, sourceMin, sourceMax);							
 		
@@ -41,9 +35,7 @@ public class GameEngineMath : MonoBehaviour {
 		float sourceDistanceFromMin = sourceVal - sourceMin;
 		
 		// Apply on source.
-		computedResult = outputMin + valueScaled * sourceDistanceFromMin;
-		
-		return computedResult;
+		return outputMin + valueScaled * sourceDistanceFromMin;
 	}
 
 	/// <summary>
@@ -51,8 +43,6 @@ public class GameEngineMath : MonoBehaviour {
 	/// Example: 2 in 0..10 with max 100, min 0 gives 80.
 	/// </summary>
 	public static float ScaleValueInvertedWithSource(float sourceVal, float sourceMin, float sourceMax, float outputMax, float outputMin) {
-		float computedResult = 0.0f;
-		
 		float sourceSpan = sourceMax - sourceMin;
 		
 		float outputSpan = outputMax - outputMin;
@@ -62,17 +52,13 @@ public class GameEngineMath : MonoBehaviour {
 		float sourceDistanceFromMin = sourceVal - sourceMin;
 		
 		// Apply on source.
-		computedResult = outputMax - valueScaled * sourceDistanceFromMin;
-		
-		return computedResult;
+		return outputMax - valueScaled * sourceDistanceFromMin;
 	}
 	
 	/// <summary>
 	/// Inverted mapping with the input clamped. Example: -5 in 0..10 with max 100, min 0 gives 100.
 	/// </summary>
 	public static float ScaleValueInvertedWithSourceClamped(float sourceVal, float sourceMin, float sourceMax, float outputMax, float outputMin) {
-		float computedResult = 0.0f;
-		
 		// Clamp Value to Limits.
 		sourceVal = Mathf.Clamp(sourceVal, sourceMin, sourceMax);							
 		
@@ -85,9 +71,7 @@ public class GameEngineMath : MonoBehaviour {
 		float sourceDistanceFromMin = sourceVal - sourceMin;
 		
 		// Apply on source.
-		computedResult = outputMax - valueScaled * sourceDistanceFromMin;
-		
-		return computedResult;
+		return outputMax - valueScaled * sourceDistanceFromMin;
 	}
 	
 			

@@ -188,22 +188,22 @@ public class GameEngineRewardPopup : Menu
 				// Only CA, CN, SP and XP keys produce a node; other currency codes are not shown.
 				if (key == "CA")
 				{
-					AddCurrencyNode(imageCash, (uint)value, "CA");
+					AddCurrencyNode(imageCash, value, "CA");
 				}
 
 				if (key == "CN")
 				{
-					AddCurrencyNode(imageCoins, (uint)value, "CN");
+					AddCurrencyNode(imageCoins, value, "CN");
 				}
 
 				if (key == "SP")
 				{
-					AddSpinNode(imageSpin, (uint)value);
+					AddSpinNode(imageSpin, value);
 				}
 
 				if (key == "XP")
 				{
-					AddXPNode(imageXP, (uint)value);
+					AddXPNode(imageXP, value);
 				}
 			}
 		}
@@ -282,15 +282,15 @@ public class GameEngineRewardPopup : Menu
 				uint value = currency.Value;
 				if (key == "CA")
 				{
-					AddCurrencyNode(imageCash, (uint)value, "CA");
+					AddCurrencyNode(imageCash, value, "CA");
 				}
 				if (key == "CN")
 				{
-					AddCurrencyNode(imageCoins, (uint)value, "CN");
+					AddCurrencyNode(imageCoins, value, "CN");
 				}
 				if (key == "SP")
 				{
-					AddSpinNode(imageSpin, (uint)value);
+					AddSpinNode(imageSpin, value);
 				}
 			}
 		}

@@ -93,7 +93,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		scrollRectTransform = scrollRect.GetComponent<RectTransform>();
 		// Content size and layout are rebuilt later from the active children, so this only caches
 		// references; ScrollRect and its content must exist before Awake runs.
-		contentRectTransform = (RectTransform)scrollRect.content.GetComponent<RectTransform>();
+		contentRectTransform = scrollRect.content.GetComponent<RectTransform>();
 		
 		// An empty axis name disables that button binding, so Update never queries the input
 		// system with a blank name.
@@ -187,11 +187,11 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		if (itemsVisibleAtOnce == 1) {
 			// Example: 5 items with one visible gives 5 stop positions; never fewer than 1 while
 			// items exist.
-			pages = Mathf.Max((int)countItems/itemsPerPage - itemsVisibleAtOnce + 1, 1);
+			pages = Mathf.Max(countItems/itemsPerPage - itemsVisibleAtOnce + 1, 1);
 		} else {
 			// Example: 12 items, itemsPerPage 2, 3 visible gives 12/2-3+1 = 4 pages; the division
 			// truncates.
-			pages = Mathf.Max((int)countItems/itemsPerPage - itemsVisibleAtOnce + 1, 1);
+			pages = Mathf.Max(countItems/itemsPerPage - itemsVisibleAtOnce + 1, 1);
 		}
 
 		// Positions are probed by setting the normalized position to 0 and then 1 and reading

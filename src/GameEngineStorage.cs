@@ -38,8 +38,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage> {
 	public string storageFileName = string.Empty;
 
 	public static string GetInternalStoragePath(string fileName) {
-		string path = Path.Combine(Application.persistentDataPath, fileName);
-		return path;
+		return Path.Combine(Application.persistentDataPath, fileName);
 	}
 
 	// return the absolute storage path in the persistent data directory

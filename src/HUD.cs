@@ -546,8 +546,8 @@ public class HUD : MonoBehaviour {
     public void SetOpponentTime(int time) {
         // Once locked, later updates are dropped, so the label keeps "0:00".
         if (opponentTimeLabelLocked == false && playerInfoOpponent != null) {
-            int min = (int)time / 60;
-            int sec = (int)time % 60;
+            int min = time / 60;
+            int sec = time % 60;
             playerInfoOpponent.labelTime.text = "时间：" + String.Format("{0}:{1:00}", min, sec);
             opponentTime = time;
         }
