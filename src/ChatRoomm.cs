@@ -5,7 +5,7 @@ public class ChatRoomm
 {
 	public static class OnlineStatus
 	{
-		// Shown while the player is in a game (the free ride passes the same 3 with "Playing")
+		// Shown while the player is in a game
 		public const int Busy = 3;
 	}
 }

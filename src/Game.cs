@@ -1606,7 +1606,7 @@ public class Game : MonoBehaviour
 			// angles to the board axis at crash speed), or when a trick is still held 0.2 s into
 			// landing.
 			if ((skateboard.currentSpeed > skateboard.crashSpeed && Mathf.Abs(scal) < 0.25f && skateboard.timerGrinding >= -0.5f) ||
-				(skater.trick != 0 && skater.timerTrick > 0.2f))
+				(skater.trick != stateTrick.None && skater.timerTrick > 0.2f))
 			{
 				skateboard.PlayDust();
 				skater.doFaint(false);

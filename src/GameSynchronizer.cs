@@ -172,7 +172,7 @@ public class GameSynchronizer : Photon.PunBehaviour, INetworkManagerListener, IG
 
             if (playerLeftGame == false && player.hasFinished == false && player.connectionState == GameEngineNetworkPlayer.ConnectionState.Disconnected)
             {
-                GameEngineSingleton<NetworkManager>.Instance.cachedRevengeMessage = "NoRevenge";
+                GameEngineSingleton<NetworkManager>.Instance.cachedRevengeMessage = Defs.kRevengeRequestNo;
             }
 
             Global.global.hud.SetInvalidOpponentTime(false);

@@ -179,7 +179,7 @@ public class MenuGameModeFreeRide : Menu
             // The menu's own object name is stored so the game can return to this menu when the
             // level ends.
             GameEngineSingleton<GameProfile>.Instance.returnToMenuAfterGame = this.name;
-            GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus(3, "Playing");
+            GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus(ChatRoomm.OnlineStatus.Busy, "Playing");
             menuManager.StartGame(menuManager.CurrentMenu, this.levelSelected.sceneName);
         }
     }

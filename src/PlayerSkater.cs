@@ -222,7 +222,7 @@ public class PlayerSkater : MonoBehaviour {
 		skater.boardRotation = boardRotation;
 		// Trick 0 ends the trick. Any other value resolves trickDefNr to a definition on this
 		// client.
-		if(trick == 0){
+		if(trick == stateTrick.None){
 			skater.EndTrick();
 		} else {
 			skater.trickDef = GameEngineSingleton<GameProfile>.Instance.GetTrickDefinition(trickDefNr);

@@ -350,7 +350,7 @@ public class Skateboard : MonoBehaviour {
 		// board stays in the air until height drops to 0.1 or a collider is touched. This keeps
 		// inAir from flickering over small bumps.
 		inAir = !hasGroundContact() && (height > ((!inAir)?0.3f:0.1f));
-		doingBackflip = (skater.trick != 0 && skater.trickDef != null && skater.trickDef.animationState == Stick.AnimationState.TrickBackflip);
+		doingBackflip = (skater.trick != stateTrick.None && skater.trickDef != null && skater.trickDef.animationState == Stick.AnimationState.TrickBackflip);
 
 		// The board counts as horizontal when its up axis is within about 53 degrees of world up
 		// (dot product above 0.6).
@@ -704,7 +704,7 @@ public class Skateboard : MonoBehaviour {
 				
 				return;
 			}
-			if(skater.trick != 0) {
+			if(skater.trick != stateTrick.None) {
 				rigid.velocity = new Vector3(railStartVelocity.x, rigid.velocity.y, railStartVelocity.z);
 			} else {
 				float velocityY = rigid.velocity.y;
@@ -945,7 +945,7 @@ public class Skateboard : MonoBehaviour {
 
 
 		if(inAir) {
-			if(skater.trick == 0) {
+			if(skater.trick == stateTrick.None) {
 				rot3dspeed = rot3dspeedAirNoTrick;
 			} else {
 				rot3dspeed = rot3dspeedAir * currentBoard.attributeRotationAir.value;
@@ -1033,7 +1033,7 @@ public class Skateboard : MonoBehaviour {
 
 	private void AnimHover() {
 		float antigrav=0;
-		if(skater.trick==0) {
+		if(skater.trick==stateTrick.None) {
 			antigrav = Mathf.Sin(Time.timeSinceLevelLoad*6.0f)*0.05f;
 		}
 		mesh.localPosition=new Vector3(mesh.localPosition.x, antigrav, mesh.localPosition.z);

@@ -551,7 +551,7 @@ public class Stick : MonoBehaviour {
 	public void Position() {
 
 		if ( this.boardToFeet || this.boardToHand ) {
-			if ( trick == 0 ) {
+			if ( trick == stateTrick.None ) {
 				// stop board attached to feet
 				if( !this.skateboard.inAir || isPhysics() || !IsAnimationRunning (this.trickDef.animationState) ) {
 					this.EndTrick();
@@ -636,7 +636,7 @@ public class Stick : MonoBehaviour {
 	}
 
 	public void MultiplayerTrick() {
-		if ( this.trick != 0 && this.boardRotation != Vector3.zero ) {
+		if ( this.trick != stateTrick.None && this.boardRotation != Vector3.zero ) {
 			this.AnimFlipTrickBoard();
 		}
 	}
@@ -1150,7 +1150,7 @@ public class Stick : MonoBehaviour {
 		}
 		
 		// Ablauf fuer Tricks ...
-		if ( this.trick != 0 ) {
+		if ( this.trick != stateTrick.None ) {
 			
 			if( this.boardRotation != Vector3.zero ) {
 				this.AnimFlipTrickBoard();
@@ -1505,7 +1505,7 @@ public class Stick : MonoBehaviour {
 
 		if ( trickDefinition.animationState != this.animationState && !isPhysics() ) {
 			resetStats();
-			if ( trick == 0 ) {
+			if ( trick == stateTrick.None ) {
 				// Reset trick timer..
 				this.timerTrick = 0f;
 			}

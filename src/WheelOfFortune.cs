@@ -338,7 +338,7 @@ public class WheelOfFortune : MonoBehaviour
         particlesPremium.gameObject.SetActive(false);
 
         menuWheel.lastSpinWasFreeSpin = !spinConfiguration.Premium;
-        this.brakeSpeed = 200;
+        this.brakeSpeed = kBrakeSpeedStart;
         menuHeader.FadeOutPanel(1);
         sinHelper = 0f;
 
@@ -355,7 +355,7 @@ public class WheelOfFortune : MonoBehaviour
         {
             pieDif = total + pieDif;
         }
-        float extra = pieDif * 30f + 1440f; 
+        float extra = pieDif * kPieAngle + 1440f; 
 
         destinationRotation = lastEndRotation + extra - overRotation + Random.Range(-9f, 9f);
         lastSpinTarget = spinTarget;
@@ -445,7 +445,7 @@ public class WheelOfFortune : MonoBehaviour
     {
         float speed = maxSpeed;
         float rotation = 0f;
-        float brakeSpeed = 200f;
+        float brakeSpeed = kBrakeSpeedStart;
 
         brakeSteps = 0;
         do
@@ -461,9 +461,9 @@ public class WheelOfFortune : MonoBehaviour
                 brakeSpeed -= 1.05f;
             }
 
-            if (brakeSpeed <= 30f)
+            if (brakeSpeed <= kBrakeSpeedEnd)
             {
-                brakeSpeed = 30f;
+                brakeSpeed = kBrakeSpeedEnd;
             }
 
             ++brakeSteps;
@@ -490,9 +490,9 @@ public class WheelOfFortune : MonoBehaviour
             brakeSpeed -= 1.05f;
         }
 
-        if (brakeSpeed <= 30f)
+        if (brakeSpeed <= kBrakeSpeedEnd)
         {
-            brakeSpeed = 30f;
+            brakeSpeed = kBrakeSpeedEnd;
         }
 
         --brakeSteps;
