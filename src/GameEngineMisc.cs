@@ -236,16 +236,9 @@ public class GameEngineMisc : MonoBehaviour
 
                     // Bilinear resizes in place, and this copy keeps the caller's texture
                     // unchanged.
-                    if (scaleIndex == 1)
+                    if (scaleIndex == 1 && scaled == texture)
                     {
-                        var copy = Instantiate(scaled);
-
-                        if (scaled != texture)
-                        {
-                            Destroy(scaled);
-                        }
-
-                        scaled = copy;
+                        scaled = Instantiate(scaled);
                     }
 
                     if (scaleIndex == iterations)
