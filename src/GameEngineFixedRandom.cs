@@ -87,8 +87,8 @@ public class GameEngineFixedRandom
 
     public bool RandomBool(int chance)
     {
-        // Draws from 0 to 100 inclusive; chance 30 is true for draws 0 to 29.
-        int value = Random (0, 100);
+        // Draws from 0 to 99 inclusive; chance 30 is true for draws 0 to 29.
+        int value = Random (0, 99);
         return (value < chance);
     }
 

@@ -123,10 +123,10 @@ public class GameEngineRewardPopupNodeCurrency : GameEngineRewardPopupNode
 
 	public override void Show()
 	{
-		base.Show();
-
 		factor = 1;
 		Set();
+
+		base.Show();
 	}
 
 	public void Set()

@@ -498,9 +498,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		pos = Mathf.Clamp(pos, 0, contentSize);
 		float _currentPage = pos / itemSize;
 		
-		// The upper bound is pages rather than pages-1, so the result can equal pages and index
-		// past the anchors array.
-		return Mathf.Clamp(Mathf.RoundToInt(_currentPage), 0, pages);
+		return Mathf.Clamp(Mathf.RoundToInt(_currentPage), 0, pages-1);
 	}
 	
 	// touch end/mouse up handler
